@@ -1,0 +1,190 @@
+using System;
+using System.Timers;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Widget;
+using AndroidX.Core.App;
+using AndroidX.Work;
+using CWorkRequest = AndroidX.Work.PeriodicWorkRequest.Builder;
+using Firebase.Messaging;
+using FCMNotifications.Models;
+using Realms;
+using Newtonsoft.Json;
+using FCMNotifications.Controllers;
+
+namespace FCMNotifications
+{
+    [Service]
+    public class MainService : Service
+    {
+        static readonly int NOTIFICATION_ID = 1000;
+        static readonly string CHANNEL_ID = "location_notification";
+        internal static readonly string COUNT_KEY = "count";
+        public static int timeForEachCall;
+        public int counter = 0;
+        string lat;
+        string longt;
+        int count;
+
+        public override IBinder OnBind(Intent intent)
+        {
+            return null;
+        }
+
+        public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
+        {
+            timeForEachCall = 5;
+            Timer t = new Timer();
+            //Set the interval of the timer
+            t.Interval = 10000;
+            t.Elapsed += Timer_Elapsed;
+            //Let the timer know that we want to trigger it each time the timer reaches the specifed interval
+            t.Start();
+            GetLastLocale();
+
+            CreateNotificationChannel();
+            return StartCommandResult.Sticky;
+        }
+
+        private void Timer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            counter++;
+            SendNotification("Massa", "testing other", "internal");
+            if ((counter * 10) >= timeForEachCall)
+            {
+                // After All we reset the counter and allow the system to keep counting from the begining
+                counter = 0;
+            }
+        }
+        private void CreateNotificationChannel()
+        {
+            if ((int)Build.VERSION.SdkInt >= 26)
+            {
+                string name = CHANNEL_ID;
+                string description = CHANNEL_ID;
+                NotificationChannel channel = new NotificationChannel(CHANNEL_ID, name,
+                    NotificationImportance.Default)
+                {
+                    Description = description
+                };
+                var notificationManager = (NotificationManager)GetSystemService(NotificationService);
+                notificationManager.CreateNotificationChannel(channel);
+            }
+        }
+
+
+        private void GetAnyMessage()
+        {
+
+            try
+            {
+                var realm = Realm.GetInstance();
+                var msgsss = realm.All<NotifyDB>();
+                var aa = msgsss.FirstOrDefault();
+                if (aa != null)
+                {
+                    AllNotifications rootObject = JsonConvert.DeserializeObject<AllNotifications>(msgsss.FirstOrDefault().allMsg);
+                    AllNotifications rootSaveObject = new AllNotifications();
+                    rootSaveObject.notify = new List<Notify>();
+                    if (rootObject != null)
+                    {
+                        foreach (var a in rootObject.notify)
+                        {
+                            if (a != null)
+                            {
+                                DateTime dt = new DateTime() ;
+                                DateTime.TryParse(a.dt, out dt);
+
+                                if (((dt <= DateTime.Now) && string.IsNullOrWhiteSpace(a.areUsed)) || ((dt <= DateTime.Now) && a.areUsed != "t"))
+                                {
+                                    
+                                    a.areUsed = "t";
+                                    SendNotification(a.tit, a.msg, " Internal");
+                                }
+                                rootSaveObject.notify.Add(a);
+                            }
+
+                        }
+
+                        var allMsg = JsonConvert.SerializeObject(rootSaveObject);
+                        SaveInDb(allMsg);
+
+                    }
+
+
+                }
+            }
+            catch (Exception b)
+            {
+                MainActivity.ctx.RunOnUiThread(() =>
+                {
+                    Toast.MakeText(MainActivity.ctx, b.StackTrace + "  -  ", ToastLength.Long).Show();
+
+                });
+            }
+
+        }
+
+        public async void GetMessage()
+        {
+        }
+
+        private void SaveInDb(string fullMsgs)
+        {
+            try
+            {
+                var realm = Realm.GetInstance();
+                realm.Write(() =>
+                {
+                    realm.RemoveAll<NotifyDB>();
+                    NotifyDB notify = new NotifyDB { allMsg = fullMsgs };
+                    realm.Add(notify);
+                });
+            }
+            catch { }
+        }
+
+        private void GetLastLocale()
+        {
+            try
+            {
+                var realm = Realm.GetInstance();
+                var allLocales = realm.All<Locales>();
+
+
+                if (allLocales.FirstOrDefault() != null)
+                {
+                    lat = allLocales.FirstOrDefault().lat;
+                    longt = allLocales.FirstOrDefault().longt;
+                    GeneralAppInfo.lat = lat;
+                    GeneralAppInfo.longt = longt;
+                    GeneralAppInfo generalAppInfo = new GeneralAppInfo();
+                }
+                else
+                {
+                    lat = "0";
+                    longt = "0";
+                    GeneralAppInfo.lat = lat;
+                    GeneralAppInfo.longt = longt;
+                    GeneralAppInfo generalAppInfo = new GeneralAppInfo();
+                }
+            }
+            catch { }
+        }
+       
+        public void SendNotification(string tittle, string msg, string goinFrom)
+        {
+            if(string.IsNullOrEmpty(tittle))
+            {
+                tittle = "NOVA NOTIFICAÇÃO "+ goinFrom;
+            }
+
+
+        }
+
+
+    }
+}
