@@ -56,10 +56,8 @@ namespace FCMNotifications
                     {
                         if (responseFromAPI.IsSuccessStatusCode)
                         {
-                            // The server returns the IDs as one '*'-separated string. Split always
-                            // returns at least one element, so the null or empty branch below
-                            // can't be reached from this path.
-                            someList = JsonConvert.DeserializeObject<idDevs>(await responseFromAPI.Content.ReadAsStringAsync()).lista.Split('*');
+                            // The server returns the IDs as one '*'-separated string.
+                            someList = JsonConvert.DeserializeObject<idDevs>(await responseFromAPI.Content.ReadAsStringAsync()).lista.Split('*', StringSplitOptions.RemoveEmptyEntries);
                             if (someList != null && someList.Length > 0)
                             {
                                 ArrayAdapter<String> fileList = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleListItem1, someList);

@@ -11,7 +11,6 @@ using Android.Runtime;
 using Android.Widget;
 using Firebase.Messaging;
 using AndroidX.Core.App;
-using Android.Preferences;
 using Newtonsoft.Json;
 using FCMNotifications.Models;
 using FCMNotifications.Controllers;

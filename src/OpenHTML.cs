@@ -1,4 +1,3 @@
-using Android.Annotation;
 using Android.App;
 using Android.Content;
 using Android.OS;

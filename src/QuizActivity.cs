@@ -312,7 +312,7 @@ namespace FCMNotifications
         void ReturnOn()
         {
             Realm _realm = Realm.GetInstance();
-            var formQ = _realm.All<SaveListLabelsq2>();
+            var formQ = _realm.All<QuizSave>();
 
             if (formQ.FirstOrDefault() != null)
             {

@@ -17,10 +17,7 @@ using Newtonsoft.Json;
 using Android.Content.PM;
 using System.Threading;
 
-using Android.Net.Wifi;
 using Android.Net;
-using static Android.Net.ConnectivityManager;
-using Android.Net.Wifi.Aware;
 using Android.Graphics;
 
 namespace FCMNotifications

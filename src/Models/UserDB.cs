@@ -1,6 +1,5 @@
 using Realms;
 using System.Timers;
-using Android.Locations;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
 using Android.App;

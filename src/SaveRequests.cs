@@ -1,0 +1,9 @@
+namespace FCMNotifications
+{
+    /// <summary>
+    /// Created by MainActivity on every start; it holds nothing.
+    /// </summary>
+    public class SaveRequests
+    {
+    }
+}
