@@ -31,7 +31,7 @@ namespace CompanyServer
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.WebHost.UseUrls(url);
             server.App = builder.Build();
-            server.App.Map("/{**path}", server.Handle);
+            server.App.Map("/{**path}", (Func<HttpContext, Task<IResult>>)server.Handle);
             await server.App.StartAsync();
             return server;
         }
