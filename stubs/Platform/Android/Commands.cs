@@ -64,7 +64,7 @@ namespace Android.Emulation
             text.AppendLine("[screen] " + (top == null ? "(no activity)" : top.GetType().Name) + (Phone.InBackground ? " (in background)" : ""));
             top?.Content?.Describe(text, 1);
             foreach (var dialog in Phone.Dialogs) text.AppendLine("[dialog] " + dialog.Describe());
-            return text.ToString();
+            return text.AppendLine().ToString();
         }
 
         static View View(string name)
