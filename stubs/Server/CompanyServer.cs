@@ -52,7 +52,7 @@ namespace CompanyServer
                 JsonArray List(string name) => (JsonArray)Data[name];
                 JsonObject Of(string name) => new JsonObject { [name] = List(name).DeepClone() };
                 JsonObject UserByKey(string chave) => List("users").OfType<JsonObject>().FirstOrDefault(u => (string)u["chave"] == chave);
-                bool KnownId(string id) => List("users").Any(u => (string)u["id"] == id);
+                bool KnownId(string id) => List("users").Any(u => (string)u["id"] == id || (string)u["chave"] == id);
                 switch (page)
                 {
                     case "getdisp.asp": return Json(new JsonObject { ["lista"] = string.Join("*", List("devices").Select(d => (string)d)) });

@@ -33,5 +33,53 @@ namespace FCMNotifications.Tests
             Assert.Equal(10, (int)run.Stored("TimeForGeolocalizationSends").Single()["timeDB"]);
             Assert.Contains("[bitmap 70 bytes]", run.Screen());
         }
+    
+        [Fact]
+        public void LoginChecksTheSyncedUsersAndSendsAFlaggedUserToChangeThePassword()
+        {
+            using var run = AppRun.Start();
+            run.StopServer();
+            run.WaitForScreen(s => s.Contains("DeviceIdSettings"), "the device-id screen");
+            run.Send("type deviceIdChangeably TABLET01");
+            run.Send("click ayButton");
+            run.WaitForScreen(s => s.Contains("SignInAndLogin"), "sign-in");
+            run.Login("joao", "1234");
+            run.WaitForLine("[dialog] Conecte-se !: Não há dados no dispositivo");
+
+            run.StartServer();
+            run.Send("dialog OK");
+            run.Until(() => run.Stored("AllUsersSTRING"), a => a.Count > 0, "the users synced by the reload timer");
+            run.Login("joao", "errada");
+            run.WaitForLine("[dialog] Erro : Senha ou id de usuário incorretos");
+            run.Send("dialog OK");
+            run.Login("carlos", "9999");
+            Assert.Contains("NewPassword", run.WaitForScreen(s => s.Contains("ResetPasswordActivity"), "the change-password screen"));
+        }
+
+        [Fact]
+        public void PasswordResetRequestMarksTheUserOnTheServer()
+        {
+            using var run = AppRun.Start();
+            run.Register();
+            run.Send("type User joao");
+            run.Send("click btnMore");
+            run.WaitForLine("[dialog] Deseja resetar sua senha ? [Sim] [Não]");
+            run.Send("dialog Sim");
+            Assert.Equal("joao", (string)run.WaitForRecord("reset.asp")["iduser"]);
+            run.WaitForLine("[dialog] Sucesso !: Pedido de nova senha registrado para João Silva");
+            run.Until(() => (string)run.Stored("AllUsersSTRING").Single()["AllJSON"], j => j.Contains("\"resetpass\":\"Verdadeiro\",\"exibebtn\":\"Verdadeiro\""), "the refreshed users");
+        }
+
+        [Fact]
+        public void ServiceButtonOfTheSpecialDeviceShowsTheCounterAndTheQueue()
+        {
+            using var run = AppRun.Start(seed => seed["localization"]["second"] = 1, "FCM_GPS=-23.5,-46.6");
+            run.Register("HJhds2031a");
+            run.Until(() => run.Stored("DBRequests"), a => a.Count > 0, "a queued position");
+            run.Send("click um");
+            run.WaitForLine("[dialog]  AVISO !:  INTERVAL: 1 CONTADOR: ");
+            var screen = run.WaitForScreen(s => s.Contains("ActivityURLView"), "the queue screen");
+            Assert.Contains("localizationsave.asp?pwd=YOUR_PASSWORD&disp=HJhds2031a", screen);
+        }
     }
 }
