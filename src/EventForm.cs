@@ -1315,11 +1315,11 @@ namespace FCMNotifications
                                             }
                                         }
                                     }
-                                    else
+                                    else if (smnt % 2 == 0)
                                     {
 
                                         int charsec = val.Count();
-                                        var splt2 = val.Split('»');
+                                        var splt2 = val.Split('»', '«');
                                         var dv = returnParsedStringToDouble(splt2[0]);
                                         var dV = returnParsedStringToDouble(splt2[1]);
 

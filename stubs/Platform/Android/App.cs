@@ -67,7 +67,11 @@ namespace Android.App
         internal void PerformResume() { Stopped = false; Resumed = true; OnResume(); }
         internal void PerformPause() { Resumed = false; OnPause(); }
         internal void PerformStop() { Stopped = true; OnStop(); }
-        internal void PerformDestroy() { OnDestroy(); }
+        internal void PerformDestroy()
+        {
+            Phone.Dialogs.RemoveAll(d => d.Owner == this);
+            OnDestroy();
+        }
         internal void DeliverResult(int requestCode, Result result, Intent data) => OnActivityResult(requestCode, result, data);
 
         public virtual void Finish()
@@ -117,6 +121,7 @@ namespace Android.App
 
     public class Dialog : Java.Lang.Object
     {
+        internal Context Owner;
         internal string Title, Message;
         internal readonly List<(string text, EventHandler<DialogClickEventArgs> handler)> Buttons = new List<(string, EventHandler<DialogClickEventArgs>)>();
 
@@ -153,7 +158,7 @@ namespace Android.App
         public class Builder
         {
             readonly AlertDialog dialog = new AlertDialog();
-            public Builder(Context context) { }
+            public Builder(Context context) { dialog.Owner = context; }
             public event EventHandler<AdapterView.NothingSelectedEventArgs> NothingSelected;
             public Builder SetMessage(string message) { dialog.Message = message; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Buttons.Add((text, handler)); return this; }

@@ -45,8 +45,8 @@ namespace Android.Emulation
                 case "longclick": View(words[1]).PerformLongClick(); break;
                 case "touch": View(words[1]).PerformTouch(); break;
                 case "select": ((AdapterView)View(words[1])).Choose(int.Parse(words[2])); break;
-                case "dialog": Phone.Dialogs.Last(d => d.Buttons.Any(b => b.text == rest(1))).Press(rest(1)); break;
-                case "back": if (Phone.Dialogs.Count > 0) Phone.Dialogs.Last().Cancel(); else Phone.Top?.OnBackPressed(); break;
+                case "dialog": Shown().Last(d => d.Buttons.Any(b => b.text == rest(1))).Press(rest(1)); break;
+                case "back": if (Shown().Any()) Shown().Last().Cancel(); else Phone.Top?.OnBackPressed(); break;
                 case "home": Home(); break;
                 case "scan": if (!ZXing.Mobile.MobileBarcodeScanner.Read(rest(1))) Phone.Print("error", "no scan under way"); break;
                 case "pick": Pick(rest(1)); break;
@@ -63,9 +63,12 @@ namespace Android.Emulation
             var top = Phone.Top;
             text.AppendLine("[screen] " + (top == null ? "(no activity)" : top.GetType().Name) + (Phone.InBackground ? " (in background)" : ""));
             top?.Content?.Describe(text, 1);
-            foreach (var dialog in Phone.Dialogs) text.AppendLine("[dialog] " + dialog.Describe());
+            foreach (var dialog in Shown()) text.AppendLine("[dialog] " + dialog.Describe());
             return text.AppendLine().ToString();
         }
+
+        /// <summary>The dialogs over the foreground activity.</summary>
+        static IEnumerable<Dialog> Shown() => Phone.Dialogs.Where(d => d.Owner == Phone.Top || !(d.Owner is Activity)).ToList();
 
         static View View(string name)
         {
