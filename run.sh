@@ -8,5 +8,5 @@ dotnet build FCMNotifications.slnx -v q -nologo >/dev/null
 dotnet stubs/Server/bin/Debug/net10.0/Server.dll "http://127.0.0.1:$port" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-sleep 2
+for _ in $(seq 100); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.2; done
 HTTP_PROXY="http://127.0.0.1:$port" dotnet example/bin/Debug/net10.0/example.dll
