@@ -143,12 +143,6 @@ namespace FCMNotifications.Tests
             return WaitForScreen(s => s.Contains("Thread1 \""), "the main screen");
         }
 
-        public void Quit()
-        {
-            Send("quit");
-            app.WaitForExit(10000);
-        }
-
         public void Dispose()
         {
             try { if (!app.HasExited) app.Kill(true); } catch (InvalidOperationException) { }
