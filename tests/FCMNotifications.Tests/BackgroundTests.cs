@@ -24,10 +24,7 @@ namespace FCMNotifications.Tests
             run.WaitForScreen(s => s.Contains("[screen] EventForm"), "the form");
             run.Send("click imageView6");
             run.Send("pick " + photo);
-            run.Send("type edtText10 ABC-1");
-            run.Send("type edtText12 1600");
-            run.Send("type edtText1 50");
-            run.Send("type edtText3 18");
+            FormTests.FillReading(run);
             run.Send("click button1");
             run.Until(() => run.Stored("ImageRequests"), a => a.Count == 1, "the queued image");
             Assert.Contains("insert.asp", (string)run.Stored("DBRequests").Last()["URLRequest"]);
@@ -94,18 +91,18 @@ namespace FCMNotifications.Tests
                 run.Send("touch " + overlay);
                 run.WaitForScreen(s => !s.Contains(" " + overlay + "\n"), overlay + " hidden");
             }
-            void Do(string commands) { foreach (var command in commands.Split('\n')) run.Send(command); }
             Idle("dialogdimss");
-            Do("type User joao\ntype Passw 1234\nclick btnLogin");
+            run.Login("joao", "1234");
             Idle("relativeLayout3");
-            Do("click Thread1\ntype DatePicker 2026-12-01\ntype timePicker 7:30\ntype edtText10 OK\nselect spnrTipos2 1\ntype edtText11 50\n"
-                + "select spnrTipos12 1\nselect spnrTipos13 1\nselect spnrTipos3 1\ntouch spnrTipos10\nclick btnSobList");
+            FormTests.FillInspection(run);
             Idle("browserLorting");
-            Do("click button2asupi");
+            run.Send("click button2asupi");
             Idle("btnScreenImages");
-            Do("click btnSend");
+            run.Send("click btnSend");
             run.WaitForScreen(s => s.Contains("[screen] MainActivity"), "the main screen");
-            Do("click Thread2\ntype edtText10 A\ntype edtText12 1600\ntype edtText1 50\ntype edtText3 18\nclick button2asupi");
+            run.Send("click Thread2");
+            FormTests.FillReading(run);
+            run.Send("click button2asupi");
             Idle("ADRelative");
         }
     }

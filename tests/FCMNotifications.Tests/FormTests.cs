@@ -6,7 +6,7 @@ namespace FCMNotifications.Tests
 {
     public class FormTests
     {
-        static void FillInspection(AppRun run)
+        internal static void FillInspection(AppRun run)
         {
             run.Send("click Thread1");
             run.WaitForScreen(s => s.Contains("[screen] EventForm"), "the form");
@@ -24,7 +24,7 @@ namespace FCMNotifications.Tests
             run.Send("select spnrTipos3 1");
         }
 
-        static void FillReading(AppRun run, string odometer = "1600", string level = "50", string quantity = "18")
+        internal static void FillReading(AppRun run, string odometer = "1600", string level = "50", string quantity = "18")
         {
             run.Send("type edtText10 ABC-1");
             run.Send("type edtText12 " + odometer);

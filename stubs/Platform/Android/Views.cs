@@ -124,9 +124,17 @@ namespace Android.Views
     {
         const string AndroidNs = "http://schemas.android.com/apk/res/android";
 
-        static string NameIn(string kind, int value) => Phone.App?.GetTypes()
-            .FirstOrDefault(t => t.Name == kind && t.DeclaringType?.Name == "Resource")
-            ?.GetFields().FirstOrDefault(f => f.IsLiteral && (int)f.GetRawConstantValue() == value)?.Name;
+        static Dictionary<(string kind, int value), string> names;
+
+        /// <summary>The name of a value of the app's Resource class (kind Id or Layout), read once.</summary>
+        static string NameIn(string kind, int value)
+        {
+            if (Phone.App == null) return null;
+            names ??= Phone.App.GetTypes().Where(t => t.DeclaringType?.Name == "Resource")
+                .SelectMany(t => t.GetFields().Where(f => f.IsLiteral).Select(f => (key: (t.Name, (int)f.GetRawConstantValue()), f.Name)))
+                .GroupBy(p => p.key).ToDictionary(g => g.Key, g => g.First().Name);
+            return names.TryGetValue((kind, value), out var name) ? name : null;
+        }
 
         internal static string IdName(int id) => id == 0 ? null : NameIn("Id", id);
 
