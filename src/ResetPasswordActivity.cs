@@ -48,7 +48,7 @@ namespace FCMNotifications
         {
             SetLoginOut();
 
-            MainActivity.ctx.FinishAndRemoveTask();
+            MainActivity.ctx?.FinishAndRemoveTask();
             SignInAndLogin.login.FinishAndRemoveTask();
             StartActivity(typeof(SignInAndLogin));
             Finish();
@@ -119,7 +119,7 @@ namespace FCMNotifications
 
         private void BtnCancel_Click(object sender, EventArgs e)
         {
-            MainActivity.ctx.FinishAndRemoveTask();
+            MainActivity.ctx?.FinishAndRemoveTask();
             SignInAndLogin.login.FinishAndRemoveTask();
             StartActivity(typeof(SignInAndLogin));
         }
@@ -135,7 +135,7 @@ namespace FCMNotifications
                 if (ConfirmEditPass.IsSuccessStatusCode == true)
                 {
                     androidAllUseClass.showMessagePopUp(this, "Sucesso !", "Senha alterada com sucesso !"); ;
-                    MainActivity.ctx.FinishAndRemoveTask();
+                    MainActivity.ctx?.FinishAndRemoveTask();
                     SignInAndLogin.login.FinishAndRemoveTask();
                     StartActivity(typeof(SignInAndLogin));
                     Finish();

@@ -54,6 +54,16 @@ namespace FCMNotifications.Tests
             run.Send("dialog OK");
             run.Login("carlos", "9999");
             Assert.Contains("NewPassword", run.WaitForScreen(s => s.Contains("ResetPasswordActivity"), "the change-password screen"));
+
+            run.Send("type NewPassword senha1");
+            run.Send("type ConfirmNewPassword senha1");
+            run.Send("click buttonResetPassword");
+            Assert.Equal("senha1", (string)run.WaitForRecord("pass.asp", r => (string)r["iduser"] == "carlos")["ns"]);
+            run.WaitForScreen(s => s.Contains("[screen] SignInAndLogin"), "sign-in");
+            Assert.DoesNotContain(run.Lines, l => l.Contains("ERRO NA CONEXÃO"));
+            run.Until(() => (string)run.Stored("AllUsersSTRING").Single()["AllJSON"], j => j.Contains("\"pass\":\"senha1\""), "the new password synced");
+            run.Login("carlos", "senha1");
+            run.WaitForScreen(s => s.Contains("[screen] MainActivity"), "the main screen");
         }
 
         [Fact]
