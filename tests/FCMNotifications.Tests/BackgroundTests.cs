@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace FCMNotifications.Tests
@@ -58,7 +59,12 @@ namespace FCMNotifications.Tests
             using var run = AppRun.Start(null, "FCM_BLUETOOTH=127.0.0.1:" + ((IPEndPoint)scale.LocalEndpoint).Port);
             run.SignIn("maria", "abcd");
             using var link = scale.AcceptTcpClient();
-            link.GetStream().Write(Encoding.ASCII.GetBytes("ST,GS,0012.5kg\r\n"));
+            // A scale streams its reading, so one that lands while the screen reads the last is shown with the next.
+            Task.Run(async () =>
+            {
+                try { while (true) { link.GetStream().Write(Encoding.ASCII.GetBytes("ST,GS,0012.5kg\r\n")); await Task.Delay(500); } }
+                catch { }
+            });
             Assert.Equal("ST,GS,0012.5kg", (string)run.WaitForRecord("peso.asp")["peso"]);
             var screen = run.WaitForScreen(s => s.Contains("txt_peso \"0012.5\""), "the weight");
             Assert.Contains("bluetoothConnected [drawable", screen);
