@@ -17,7 +17,6 @@ namespace FCMNotifications
         public BluetoothSocket socketBluetooth;
         public string v_pacotePronto = "";
 
-        readonly Context context;
         readonly string macAddress;
         readonly object readLock = new object();
         readonly StringBuilder packet = new StringBuilder();
@@ -25,7 +24,6 @@ namespace FCMNotifications
 
         public BluetoothManager(Context context, string mac)
         {
-            this.context = context;
             macAddress = mac;
         }
 
