@@ -23,6 +23,7 @@ namespace FCMNotifications
 
         public const int SERVICE_RUNNING_NOTIFICATION_ID = 10000;
         int showManyTimes;
+        Timer timer1;
 
         public void Start() {
             intent = new Intent(Android.App.Application.Context, typeof(DependentService));
@@ -47,8 +48,9 @@ namespace FCMNotifications
             CreateNotificationChannel();
             string input = "service started";
 
-            // Must use the same channel id "10111" that CreateNotificationChannel registers.
-            Notification notification = new Notification.Builder(this, "10111")
+            // Must use the same channel id "10111" that CreateNotificationChannel registers. The
+            // compat builder drops the channel before Android O, where channels do not exist.
+            Notification notification = new NotificationCompat.Builder(this, "10111")
                 .SetContentTitle("Foreground")
                 .SetContentText(input)
                 .SetSound(null)
@@ -58,14 +60,21 @@ namespace FCMNotifications
             StartForeground(SERVICE_RUNNING_NOTIFICATION_ID, notification);
             TimeSpan timeSpanInterval = TimeSpan.Zero;
             TimeSpan timeSpanRepeat = TimeSpan.FromSeconds(10);
-            // The timer is only held in a local. Each start command creates another timer, so
-            // repeated starts run MyFunction more than once.
-            Timer timer1 = new Timer(obj => {
+            // The timer is held in a field, so it is not collected while the service runs. A
+            // repeated start command replaces it, and OnDestroy stops it.
+            timer1?.Dispose();
+            timer1 = new Timer(obj => {
                 // This task will now run every 10 seconds.
                 MyFunction();
             }, null, timeSpanInterval, timeSpanRepeat);
             // Sticky lets the system recreate the service after killing it.
             return StartCommandResult.Sticky;
+        }
+
+        public override void OnDestroy()
+        {
+            timer1?.Dispose();
+            base.OnDestroy();
         }
 
         /// <summary>
@@ -108,7 +117,7 @@ namespace FCMNotifications
                             showManyTimes++;
                             // The notification reuses the same id, so each call replaces the
                             // ongoing one instead of adding another.
-                            Notification notificationCrit = new Notification.Builder(this, "10111")
+                            Notification notificationCrit = new NotificationCompat.Builder(this, "10111")
                        .SetContentTitle("Foreground")
                        .SetContentText(showManyTimes.ToString())
                        .SetSmallIcon(Resource.Drawable.notification_tile_bg)
@@ -120,7 +129,7 @@ namespace FCMNotifications
                             Android.App.Application.Context.StartActivity(intent);
                         }
                         catch (Exception ex) {
-                            Notification notificationCrit = new Notification.Builder(this, "10111")
+                            Notification notificationCrit = new NotificationCompat.Builder(this, "10111")
                       .SetContentTitle("Foreground")
                       .SetContentText(ex.Message)
                       .SetSound(null)

@@ -37,7 +37,7 @@ namespace FCMNotifications
 
         /// <summary>
         /// Runs only when a DeviceID is already stored. The inputs stay hidden until the server
-        /// returns a list, and an empty list goes straight to sign-in.
+        /// answers, and an empty list goes straight to sign-in.
         /// </summary>
         private async void GetDevices(ListView list)
         {
@@ -63,8 +63,6 @@ namespace FCMNotifications
                                 ArrayAdapter<String> fileList = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleListItem1, someList);
                                 list.Adapter = fileList;
                                 list.ItemClick += List_ItemClick;
-                                FindViewById<EditText>(Resource.Id.deviceIdChangeably).Visibility = ViewStates.Visible;
-                                FindViewById<Button>(Resource.Id.ayButton).Visibility = ViewStates.Visible;
                             }
 
                             if (someList == null || someList.Length == 0)
@@ -80,7 +78,9 @@ namespace FCMNotifications
                     }
                 }
                 catch
-                { FindViewById<EditText>(Resource.Id.deviceIdChangeably).Text = Url; }
+                { Toast.MakeText(this, "Não encontramos dispositivos", ToastLength.Long).Show(); }
+                FindViewById<EditText>(Resource.Id.deviceIdChangeably).Visibility = ViewStates.Visible;
+                FindViewById<Button>(Resource.Id.ayButton).Visibility = ViewStates.Visible;
             }
           
         }
@@ -90,7 +90,7 @@ namespace FCMNotifications
             EditText ed = FindViewById<EditText>(Resource.Id.deviceIdChangeably);
             ed.Text = someList[e.Position];
             Toast.MakeText(this, ed.Text, ToastLength.Short).Show();
-            DeviceIdSet();
+            DeviceIdSettings_Click(sender, e);
         }
 
         /// <summary>

@@ -397,8 +397,8 @@ namespace FCMNotifications
             }
             else
             {
-                ctx.FinishAndRemoveTask();
-                SignInAndLogin.login.FinishAndRemoveTask();
+                ctx?.FinishAndRemoveTask();
+                SignInAndLogin.login?.FinishAndRemoveTask();
                 StartActivity(typeof(SignInAndLogin));
                 Finish();
             }
@@ -563,24 +563,27 @@ namespace FCMNotifications
                                     string buffer = "";
                                     string tmpValue = "";
 
-                                    // The background loop overwrites data only with non-empty
-                                    // readings, so data keeps the last non-empty packet until it
-                                    // is cleared below.
-                                    thread = new Thread(() =>
+                                    // One background loop, started on the first connected tick,
+                                    // overwrites data only with non-empty readings, so data keeps
+                                    // the last non-empty packet until it is cleared below.
+                                    if (thread == null)
                                     {
-                                        while (true)
+                                        thread = new Thread(() =>
                                         {
+                                            while (true)
+                                            {
 
-                                            tmpValue = manager.getDataFromDevice();
+                                                tmpValue = manager.getDataFromDevice();
 
-                                            if (!String.IsNullOrEmpty(tmpValue))
-                                                data = tmpValue;
+                                                if (!String.IsNullOrEmpty(tmpValue))
+                                                    data = tmpValue;
 
-                                        }
-                                    });
+                                            }
+                                        });
 
-                                    thread.IsBackground = true;
-                                    thread.Start();
+                                        thread.IsBackground = true;
+                                        thread.Start();
+                                    }
 
                                     try
                                     {
@@ -1028,12 +1031,16 @@ namespace FCMNotifications
         }
 
         /// <summary>
-        /// Only the first 12 events get a button. Buttons beyond the list count keep whatever
-        /// visibility they already had.
+        /// Only the first 12 events get a button. Buttons beyond the list count are hidden, so a
+        /// reload with fewer events leaves no stale button.
         /// </summary>
         void UpdateEventsList(List<Evento> eventos)
         {
             var index = 0;
+            foreach (var button in new[] { btnThread1, btnThread2, btnThread3, btnThread4, btnThread5, btnThread6, btnThread7, btnThread8, btnThread9, btnThread10, btnThread11, btnThread12 })
+            {
+                button.Visibility = ViewStates.Invisible;
+            }
             
             List<string> eventsNames = new List<string>();
             foreach(Evento d in eventos)

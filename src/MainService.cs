@@ -28,6 +28,7 @@ namespace FCMNotifications
         string lat;
         string longt;
         int count;
+        Timer t;
 
         public override IBinder OnBind(Intent intent)
         {
@@ -37,12 +38,15 @@ namespace FCMNotifications
         public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
             timeForEachCall = 5;
-            Timer t = new Timer();
-            //Set the interval of the timer
-            t.Interval = 10000;
-            t.Elapsed += Timer_Elapsed;
-            //Let the timer know that we want to trigger it each time the timer reaches the specifed interval
-            t.Start();
+            if (t == null)
+            {
+                t = new Timer();
+                //Set the interval of the timer
+                t.Interval = 10000;
+                t.Elapsed += Timer_Elapsed;
+                //Let the timer know that we want to trigger it each time the timer reaches the specifed interval
+                t.Start();
+            }
             GetLastLocale();
 
             CreateNotificationChannel();
@@ -52,13 +56,20 @@ namespace FCMNotifications
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             counter++;
-            SendNotification("Massa", "testing other", "internal");
             if ((counter * 10) >= timeForEachCall)
             {
                 // After All we reset the counter and allow the system to keep counting from the begining
                 counter = 0;
+                GetAnyMessage();
             }
         }
+
+        public override void OnDestroy()
+        {
+            t?.Dispose();
+            base.OnDestroy();
+        }
+
         private void CreateNotificationChannel()
         {
             if ((int)Build.VERSION.SdkInt >= 26)
@@ -89,7 +100,7 @@ namespace FCMNotifications
                     AllNotifications rootObject = JsonConvert.DeserializeObject<AllNotifications>(msgsss.FirstOrDefault().allMsg);
                     AllNotifications rootSaveObject = new AllNotifications();
                     rootSaveObject.notify = new List<Notify>();
-                    if (rootObject != null)
+                    if (rootObject != null && rootObject.notify != null)
                     {
                         foreach (var a in rootObject.notify)
                         {
@@ -182,7 +193,12 @@ namespace FCMNotifications
                 tittle = "NOVA NOTIFICAÇÃO "+ goinFrom;
             }
 
-
+            var notificationBuilder = new NotificationCompat.Builder(this, CHANNEL_ID)
+                .SetSmallIcon(Resource.Drawable.my_sign)
+                .SetContentTitle(tittle)
+                .SetContentText(msg)
+                .SetAutoCancel(true);
+            NotificationManagerCompat.From(this).Notify(NOTIFICATION_ID, notificationBuilder.Build());
         }
 
 

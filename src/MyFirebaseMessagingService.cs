@@ -164,13 +164,19 @@ namespace FCMNotifications
         {
             Bitmap imageBitmap = null;
 
-            using (var webClient = new WebClient())
+            try
             {
-                var imageBytes = webClient.DownloadData(url);
-                if (imageBytes != null && imageBytes.Length > 0)
+                using (var webClient = new WebClient())
                 {
-                    imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    var imageBytes = webClient.DownloadData(url);
+                    if (imageBytes != null && imageBytes.Length > 0)
+                    {
+                        imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    }
                 }
+            }
+            catch (WebException)
+            {
             }
 
             return imageBitmap;
@@ -193,7 +199,7 @@ namespace FCMNotifications
             Bitmap bitmapLogo = GetImageBitmapFromUrl(imageIcon);
             ImageView imageView = new ImageView(this);
 
-            var pendingIntent = PendingIntent.GetActivity(this, SignInAndLogin.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+            var pendingIntent = PendingIntent.GetActivity(this, SignInAndLogin.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new NotificationCompat.Builder(this, SignInAndLogin.CHANNEL_ID)
                 .SetSmallIcon(Resource.Drawable.my_sign)
@@ -221,7 +227,7 @@ namespace FCMNotifications
                 intent.PutExtra("URL", url);
             }
 
-            var pendingIntent = PendingIntent.GetActivity(this, SignInAndLogin.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+            var pendingIntent = PendingIntent.GetActivity(this, SignInAndLogin.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new NotificationCompat.Builder(this, SignInAndLogin.CHANNEL_ID)
                 .SetSmallIcon(Resource.Drawable.my_sign)

@@ -343,13 +343,13 @@ namespace FCMNotifications
 
             SendAppClose(2);
             clearUser();
-            timer.Stop();
-            timer.Dispose();
-            timmingWait.Stop();
-            timmingWait.Dispose();
+            timer?.Stop();
+            timer?.Dispose();
+            timmingWait?.Stop();
+            timmingWait?.Dispose();
 
-            timerReload.Stop();
-            timerReload.Dispose();
+            timerReload?.Stop();
+            timerReload?.Dispose();
             base.OnDestroy();
         }
         public override void Finish()
@@ -413,17 +413,18 @@ namespace FCMNotifications
                                 Android.Widget.Toast.MakeText(this, item.base64Image.Length.ToString(), ToastLength.Long).Show();
                                 var responseUploadImagePicture = await rest.UploadUserPictureApiCommand(item.base64Image, item.imageName, this);
                                 if (responseUploadImagePicture.IsSuccessStatusCode)
+                                {
                                     requestCounts--;
+                                    _realm.Write(() =>
+                                    {
+                                        _realm.Remove(item);
+                                    });
+                                }
                                 else
                                 {
                                     breakSequence = true;
                                 }
                             }
-
-                            _realm.Write(() =>
-                            {
-                                _realm.Remove(item);
-                            });
 
                         }
                         if (requestCounts == 0)
@@ -464,6 +465,10 @@ namespace FCMNotifications
                                     {
                                         listSent.Add(item.URLRequest);
                                         requestCounts--;
+                                        _realm.Write(() =>
+                                        {
+                                            _realm.Remove(item);
+                                        });
                                     }
                                     else
                                     {
@@ -471,11 +476,6 @@ namespace FCMNotifications
                                     }
                                     allRequests += "   ||  " + item;
                                 }
-
-                                _realm.Write(() =>
-                                {
-                                    _realm.Remove(item);
-                                });
                             }
                             else
                             {
@@ -1444,7 +1444,7 @@ namespace FCMNotifications
             
             try
             {
-                HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_GET_CURRENTTIME_NOTIFICATION + "&lat=" + lat +" &lon=" + longt, null);
+                HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_GET_CURRENTTIME_NOTIFICATION + "&lat=" + lat + "&lon=" + longt, null);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -1692,7 +1692,7 @@ namespace FCMNotifications
             loadScreenWheel.Visibility = ViewStates.Visible;
             try
             {
-                HttpResponseMessage response = await rest.GetFromServer("GET", "http://www.app-server.example:80/app/reset.asp?pwd=RESET_KEY_PLACEHOLDER&iduser=" + textUsername.Text + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt, this);
+                HttpResponseMessage response = await rest.GetFromServer("GET", "http://www.app-server.example:80/app/reset.asp?pwd=RESET_KEY_PLACEHOLDER&iduser=" + System.Uri.EscapeDataString(textUsername.Text ?? "") + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt, this);
 
 
                 if (response.IsSuccessStatusCode)

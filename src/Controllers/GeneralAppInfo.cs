@@ -39,15 +39,15 @@ namespace FCMNotifications.Controllers
         public static String   ENDPOINT_GET_QUIZ_LABELS_GAME_QUIZ = "quiz2.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
         public static String   ENDPOINT_POST_USUARIO          = "/api/Users";
         public static String   ENDPOINT_GET_EVENTS            = "eventos.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
-        public static String   ENDPOINT_POST_FORM             = "/api/MsgChats&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
-        public static String   ENDPOINT_GET_FORM              = "/api/Requests&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
+        public static String   ENDPOINT_POST_FORM             = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
+        public static String   ENDPOINT_GET_FORM              = "/api/Requests?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
         public static String   ENDPOINT_GET_CURRENTTIME_MESSAGE      = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
         public static String   ENDPOINT_GET_CURRENTTIME_NOTIFICATION = "notify.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
         public static String   ENDPOINT_GET_ALL_DROPS         = "dropsall.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
-        public static String   ENDPOINT_GET_REEINSERT_PASSWORD = "/api/MsgChats&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
+        public static String   ENDPOINT_GET_REEINSERT_PASSWORD = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
 
         public static String   ENDPOINT_GET_IMAGE_RESOURCE = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59";
-        public static String   ENDPOINT_SET_WEIGHT         = "/api/MsgChats&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
+        public static String   ENDPOINT_SET_WEIGHT         = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59";
 
         public GeneralAppInfo()
         {
@@ -56,20 +56,20 @@ namespace FCMNotifications.Controllers
             ENDPOINT_SET_TOKEN_ON          = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId +  some + "&vnum=10.59&token=";
             ENDPOINT_SET_LOGIN_ON          = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&login=1&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
             ENDPOINT_SET_LOGIN_OUT         = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&login=0&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_MSG_SYSTEM            = "msg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + " &lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_USUARIO           = "user.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + " &lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_LABELS            = "labels.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + " &lon=" + longt + "&vnum=&vnum=10.59" +  some;
+            ENDPOINT_MSG_SYSTEM            = "msg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_GET_USUARIO           = "user.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_GET_LABELS            = "labels.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
             ENDPOINT_GET_QUIZ_LABELS_BUTTONS = "labelsq.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" + some;
             ENDPOINT_GET_QUIZ_LABELS_ENUNCIATEDS = "quiz1.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" + some;
-            ENDPOINT_GET_QUIZ_LABELS_GAME_QUIZ = "quiz2.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + " &lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_GET_QUIZ_LABELS_GAME_QUIZ = "quiz2.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
             ENDPOINT_POST_USUARIO          = "/api/Users";
-            ENDPOINT_GET_EVENTS            = "eventos.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=&vnum=10.59" +  some;
-            ENDPOINT_POST_FORM             = "/api/MsgChats&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_FORM              = "/api/Requests&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_GET_EVENTS            = "eventos.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_POST_FORM             = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_GET_FORM              = "/api/Requests?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
             ENDPOINT_GET_CURRENTTIME_MESSAGE = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
             ENDPOINT_GET_CURRENTTIME_NOTIFICATION = "notify.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59" +  some;
             ENDPOINT_GET_ALL_DROPS         = "dropsall.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_REEINSERT_PASSWORD = "/api/MsgChats&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_GET_REEINSERT_PASSWORD = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
             ENDPOINT_GET_IMAGE_RESOURCE     = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" +  some;
             ENDPOINT_SET_GET_TIMESCREEN_ON   = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId;
             ENDPOINT_SET_APP_CLOSE         = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&close=1&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
@@ -217,6 +217,7 @@ namespace FCMNotifications.Controllers
                             if (jsonUpload.IsSuccessStatusCode)
                             {
                                 requestCounts = requestCounts - 1;
+                                _realm.Write(() => _realm.Remove(item1));
                             }
                             else
                             {
@@ -250,6 +251,7 @@ namespace FCMNotifications.Controllers
                             if (json.IsSuccessStatusCode)
                             {
                                 requestCounts = requestCounts - 1;
+                                _realm.Write(() => _realm.Remove(item));
                             }
                             else
                             {

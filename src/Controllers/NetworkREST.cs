@@ -55,7 +55,7 @@ namespace FCMNotifications.Controllers
             try {
                 NetworkREST.numberRequisitions++;
                 HttpResponseMessage response = new HttpResponseMessage();
-                endPoint = endPoint.Replace("iduser=2345&disp=AS45D4", "iduser=" + MainActivity.userId + " &disp=" + GeneralAppInfo.DeviceId);
+                endPoint = endPoint.Replace("iduser=2345&disp=AS45D4", "iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId);
 
                 response = await client.GetAsync(endPoint);
 
@@ -99,7 +99,7 @@ namespace FCMNotifications.Controllers
             try
             {
                  HttpResponseMessage response = new HttpResponseMessage();
-                finalURL = finalURL.Replace("iduser=2345&disp=AS45D4", "iduser=" + MainActivity.userId + " &disp=" + GeneralAppInfo.DeviceId);
+                finalURL = finalURL.Replace("iduser=2345&disp=AS45D4", "iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId);
                 switch (methodType)
                 {
                     case "GET":
@@ -111,6 +111,8 @@ namespace FCMNotifications.Controllers
                     case "PUT":
                         response = await client.PutAsync(GeneralAppInfo.baseNetwork_URL + finalURL, StringersToADD);
                         break;
+                    default:
+                        return null;
                 }
 
                 if (response.IsSuccessStatusCode)

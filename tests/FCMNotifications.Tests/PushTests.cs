@@ -14,12 +14,14 @@ namespace FCMNotifications.Tests
             run.Register();
             run.Send("push url=\"Nova escala publicada*Escala*http://portal.example/app/escala.asp\"");
             run.WaitForLine("[notification] 1 (#100): Escala - Nova escala publicada");
-            run.Send("open 1");
+            run.Send("push url=\"Escala corrigida*Escala*http://portal.example/app/escala2.asp\"");
+            run.WaitForLine("[notification] 2 (#100): Escala - Escala corrigida");
+            run.Send("open 2");
             run.WaitForLine("[activity] callbackNotification");
-            run.WaitForLine("[intent] view http://portal.example/app/escala.asp");
+            run.WaitForLine("[intent] view http://portal.example/app/escala2.asp");
             Assert.Contains("[screen] SignInAndLogin", run.Screen());
             run.Send("push title=Aviso body=\"Troca de turno\"");
-            run.WaitForLine("[notification] 2 (#100): Aviso - Troca de turno");
+            run.WaitForLine("[notification] 3 (#100): Aviso - Troca de turno");
         }
 
         [Fact]
@@ -31,9 +33,11 @@ namespace FCMNotifications.Tests
             run.WaitForLine("[notification] 1 (#100): Inventário - Contagem hoje");
             run.Send("push acao=#OPEN#");
             run.WaitForLine("[intent] launch com.wellelin.appsystems");
-            run.Send("push bgimage=\"Falha*Sem imagem*http://img.example/app/nada.png*http://img.example/app/nada.png*\"");
-            run.WaitForLine("[crash]");
-            Assert.DoesNotContain(run.Lines, l => l.StartsWith("[notification] 2"));
+            run.Send("push bgimage=\"Falha*Sem imagem*http://img.example/app/nada.png*http://img.example/app/nada.png*http://portal.example/app/falha\"");
+            run.WaitForLine("[notification] 2 (#100): Falha - Sem imagem");
+            run.Send("open 2");
+            run.WaitForLine("[intent] view http://portal.example/app/falha");
+            Assert.DoesNotContain(run.Lines, l => l.StartsWith("[crash]"));
         }
 
         [Fact]
@@ -58,7 +62,8 @@ namespace FCMNotifications.Tests
             Assert.DoesNotContain(run.Lines, l => l.Contains("[intent] launch"));
             run.Send("home");
             run.WaitForLine("[intent] launch com.wellelin.appsystems", 30);
-            run.WaitForLine("[notification] foreground (#10000): Foreground - 1");
+            run.WaitForLine("[notification] foreground (#10000): Foreground - 12", 30);
+            Assert.Single(run.Lines, l => l.EndsWith("Foreground - 1"));
         }
     }
 }

@@ -199,13 +199,38 @@ namespace Android.App
     }
 
     [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000 }
+    public enum PendingIntentFlags { UpdateCurrent = 0x08000000, OneShot = 0x40000000 }
 
+    /// <summary>
+    /// As on Android, one PendingIntent lives per request code and target: asked again for an equal
+    /// intent (extras aside), it hands back the live one, whose extras change only with
+    /// UpdateCurrent. A OneShot one is dropped once sent.
+    /// </summary>
     public class PendingIntent : Java.Lang.Object
     {
+        static readonly List<PendingIntent> live = new List<PendingIntent>();
+        int requestCode;
+        bool oneShot;
         internal Intent Intent;
+
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-            => new PendingIntent { Intent = intent };
+        {
+            bool oneShot = flags.HasFlag(PendingIntentFlags.OneShot);
+            lock (live)
+            {
+                var same = live.FirstOrDefault(p => p.requestCode == requestCode && p.oneShot == oneShot && p.Intent.Component == intent.Component
+                    && p.Intent.Action == intent.Action && p.Intent.Data?.ToString() == intent.Data?.ToString());
+                if (same == null) live.Add(same = new PendingIntent { requestCode = requestCode, oneShot = oneShot, Intent = intent });
+                else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent)) same.Intent = intent;
+                return same;
+            }
+        }
+
+        internal Intent Send()
+        {
+            lock (live) if (oneShot) live.Remove(this);
+            return Intent;
+        }
     }
 
     public enum Importance { Foreground = 100, Background = 400 }

@@ -51,7 +51,7 @@ namespace Android.Emulation
                 case "scan": if (!ZXing.Mobile.MobileBarcodeScanner.Read(rest(1))) Phone.Print("error", "no scan under way"); break;
                 case "pick": Pick(rest(1)); break;
                 case "token": Token(rest(1)); break;
-                case "open": Phone.Launch(Phone.Notifications[int.Parse(words[1]) - 1].ContentIntent.Intent, null, -1); break;
+                case "open": Phone.Launch(Phone.Notifications[int.Parse(words[1]) - 1].ContentIntent.Send(), null, -1); break;
                 default: Phone.Print("error", "unknown command " + words[0]); break;
             }
         }

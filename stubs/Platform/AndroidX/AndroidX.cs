@@ -27,6 +27,8 @@ namespace AndroidX.Core.App
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetSound(Android.Net.Uri sound) => this;
+            public Builder SetOngoing(bool ongoing) => this;
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
             public Notification Build() => notification;
         }
