@@ -79,14 +79,22 @@ namespace FCMNotifications
             FindViewById<RelativeLayout>(Resource.Id.btnScreenImages).Touch += SignInAndLogin_Touch1;
         }
 
+        protected override void OnDestroy()
+        {
+            timmingWait.Stop();
+            timmingWait.Dispose();
+            base.OnDestroy();
+        }
+
         /// <summary>
         /// Any focus change counts as activity: it resets the idle counter and hides the
-        /// screensaver overlay.
+        /// screensaver overlay, which the timer may then show again.
         /// </summary>
         public override void OnWindowFocusChanged(bool hasFocus)
         {
             waitTimeCount = 0;
             FindViewById<RelativeLayout>(Resource.Id.btnScreenImages).Visibility = ViewStates.Gone;
+            areWaiting = false;
             if (reloadChoices == true)
             {
                 ReturnOn();

@@ -218,7 +218,7 @@ namespace FCMNotifications
                 var sendersp = sender as ListView;
                 View[] midrop = new View[] { vs[0], vs[1], vs[2], vs[3], vs[4], vs[5], vs[6], vs[7], vs[8], vs[9], vs[10], vs[11], vs[12], vs[13], vs[14], vs[15], vs[16], vs[17], vs[18], vs[19] };
 
-                midrop[indexOfDropdown].TransitionName = sendersp.GetItemAtPosition(e.Position).ToString();
+                dropDownMenus[indexOfDropdown].TransitionName = sendersp.GetItemAtPosition(e.Position).ToString();
 
                 if (!string.IsNullOrEmpty(sendersp.TransitionName))
                 {
@@ -247,7 +247,6 @@ namespace FCMNotifications
             {
                 if (scanner != null)
                 {
-                    scanner.Scan().Dispose();
                     scanner.Cancel();
                 }
             } catch { }
@@ -255,10 +254,18 @@ namespace FCMNotifications
             base.OnBackPressed();
         }
 
+        protected override void OnDestroy()
+        {
+            timmingWait.Stop();
+            timmingWait.Dispose();
+            base.OnDestroy();
+        }
+
         public override void OnWindowFocusChanged(bool hasFocus)
         {
             waitTimeCount = 0;
             FindViewById<RelativeLayout>(Resource.Id.browserLorting).Visibility = ViewStates.Gone;
+            areWaiting = false;
             base.OnWindowFocusChanged(hasFocus);
         }
 
@@ -846,7 +853,7 @@ namespace FCMNotifications
             var someTxT = sender as EditText;
             someTxT.Text = await strOn();
 
-            string number = someTxT.Text.Substring(0, 6);
+            string number = someTxT.Text.Substring(0, Math.Min(6, someTxT.Text.Length));
 
             var realm = Realm.GetInstance();
             var entry = realm.All<HTMLSaves>();
@@ -909,11 +916,13 @@ namespace FCMNotifications
 
             someT.Interval = 1000;
             someT.Elapsed += Timming_Elapsed;
+            someT.Start();
 
             scanner.BottomText = "Mire a câmera no código de barras";
             scanner.CancelButtonText = "Cancelar";
 
             var result1 = await scanner.Scan();
+            someT.Dispose();
 
             if (result1 != null)
             {
@@ -993,7 +1002,7 @@ namespace FCMNotifications
         {
             Bitmap bitmapImage = MediaStore.Images.Media.GetBitmap(this.ContentResolver, uriImage);
             Bitmap bitmapScaled = Bitmap.CreateScaledBitmap(bitmapImage, 300, 300, true);
-            return bitmapImage;
+            return bitmapScaled;
 
         }
 
@@ -1664,7 +1673,7 @@ namespace FCMNotifications
                     {
                         var gi = await rest.UploadUserPictureApiCommand(Base64imageOne, imageWithName, this);
 
-                        if (!gi.IsSuccessStatusCode)
+                        if (gi.IsSuccessStatusCode)
                         {
                             var sik = await gi.Content.ReadAsStringAsync();
                         }
@@ -1677,7 +1686,7 @@ namespace FCMNotifications
 
                     if (!string.IsNullOrEmpty(Base64ImageTwo))
                     {
-                        var k1 = await rest.UploadUserPictureApiCommand(Base64ImageTwo, imageWithName, this);
+                        var k1 = await rest.UploadUserPictureApiCommand(Base64ImageTwo, URLImage2, this);
 
                         if (!k1.IsSuccessStatusCode)
                         {
@@ -1723,7 +1732,7 @@ namespace FCMNotifications
                             realm.Write(() =>
                             {
                                 ImageRequests newPerson2 = new ImageRequests();
-                                newPerson2.imageName = imageWithName;
+                                newPerson2.imageName = URLImage2;
                                 newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64ImageTwo);
                                 newPerson2.FromCamp = 2;
                                 newPerson2.base64Image = Base64ImageTwo;
@@ -1858,7 +1867,7 @@ namespace FCMNotifications
                         realm.Write(() =>
                         {
                             ImageRequests newPerson2 = new ImageRequests();
-                            newPerson2.imageName = camps[9];
+                            newPerson2.imageName = URLImg1;
                             newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64imageOne);
                             newPerson2.base64Image = Base64imageOne;
                             newPerson2.FromCamp = 1;
@@ -1871,7 +1880,7 @@ namespace FCMNotifications
                         realm.Write(() =>
                         {
                             ImageRequests newPerson2 = new ImageRequests();
-                            newPerson2.imageName = camps[13];
+                            newPerson2.imageName = URLImage2;
                             newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64ImageTwo);
                             newPerson2.base64Image = Base64ImageTwo;
                             newPerson2.FromCamp = 2;
@@ -2210,7 +2219,7 @@ namespace FCMNotifications
 
         void UpdateLists(AllLabels lbls)
         {
-            if (lbls.labels.Count() > 15)
+            if (lbls.labels.Count() > 19)
             {
                 List<Label> lbLista = new List<Label>();
                 List<Label> lbDropList = new List<Label>();

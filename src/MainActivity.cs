@@ -493,6 +493,7 @@ namespace FCMNotifications
             waitTimeCount = 0;
             var waitScreen = FindViewById<RelativeLayout>(Resource.Id.relativeLayout3);
             waitScreen.Visibility = ViewStates.Gone;
+            areWaiting = false;
 
             // Another screen sets reloadChoices to request a reload of the events when focus comes
             // back here.
@@ -679,7 +680,8 @@ namespace FCMNotifications
                     {
                         // areWaiting holds the chosen picture for the whole idle period. Without
                         // it, a different random picture would be drawn every second. It is
-                        // cleared only by a Down touch on the idle screen.
+                        // cleared by a Down touch on the idle screen or a focus change, which both
+                        // hide it.
                         if (!areWaiting)
                         {
                             var waitScreen = FindViewById<RelativeLayout>(Resource.Id.relativeLayout3);

@@ -104,11 +104,19 @@ namespace FCMNotifications
             adRelative.Touch += SignInAndLogin_Touch1;
         }
 
+        protected override void OnDestroy()
+        {
+            timmingWait.Stop();
+            timmingWait.Dispose();
+            base.OnDestroy();
+        }
+
         public override void OnWindowFocusChanged(bool hasFocus)
         {
             waitTimeCount = 0;
 
             FindViewById<RelativeLayout>(Resource.Id.ADRelative).Visibility = Android.Views.ViewStates.Gone;
+            areWaiting = false;
 
             if (reloadChoices)
             {
@@ -150,7 +158,7 @@ namespace FCMNotifications
                         FindViewById<RelativeLayout>(Resource.Id.ADRelative).Visibility = Android.Views.ViewStates.Visible;
 
                         Random rnd = new Random();
-                        int answerR = rnd.Next(1, 5);
+                        int answerR = rnd.Next(1, 6);
 
                         FindViewById<ImageView>(Resource.Id.ADASolvono).Visibility = Android.Views.ViewStates.Gone;
                         FindViewById<ImageView>(Resource.Id.ADMarco).Visibility = Android.Views.ViewStates.Gone;
@@ -304,7 +312,7 @@ namespace FCMNotifications
             Realm _realm = Realm.GetInstance();
             _realm.Write(() =>
             {
-                var item_master = new CheckListForm() { Id = IdQuiz, QuestionAnswers = strSaveTexts };
+                var item_master = new Quiz() { Id = IdQuiz, QuestionAnswers = strSaveTexts };
                 _realm.Add(item_master, false);
             });
         }
@@ -330,7 +338,7 @@ namespace FCMNotifications
                 }
                 catch
                 {
-
+                    CanPASS = false;
                 }
             }
         }
@@ -360,7 +368,7 @@ namespace FCMNotifications
             MainActivity.setMessagesAtCurrentTime.currentTime = 0;
             NetworkREST NetWork = new NetworkREST();
             User user = new User();
-            string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + DateTime.Now.ToString() + "&evento=" + event_name + "&quiz2_id=";
+            string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + Uri.EscapeDataString(DateTime.Now.ToString()) + "&evento=" + Uri.EscapeDataString(event_name) + "&quiz2_id=";
             try
             {
                 MainActivity.lastEvent.Text = event_ + " Feito em: " + DateTime.Now.ToString();
@@ -380,7 +388,7 @@ namespace FCMNotifications
                 }
                 strChc = strChc.Replace("0*", "");
 
-                Url = Url + strId + "&quiz2_op=" + strChc + choosedOption + "*&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt + "&nid=" + ligationStr;
+                Url = Url + strId + "&quiz2_op=" + strChc + choosedOption + "*&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt + "&nid=" + Uri.EscapeDataString(ligationStr);
 
                 var LoginUser = await NetWork.GetFromServer("GET", Url, this);
                 if (LoginUser.IsSuccessStatusCode == true)

@@ -243,6 +243,7 @@ namespace FCMNotifications
             waitTimeCount = 0;
             GeneralAppInfo.logLogin = "&loggeduser=0";
             FindViewById<RelativeLayout>(Resource.Id.dialogdimss).Visibility = ViewStates.Gone;
+            areWaiting = false;
             activateIs = true;
 
             base.OnWindowFocusChanged(hasFocus);

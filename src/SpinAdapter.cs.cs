@@ -27,7 +27,7 @@ namespace FCMNotifications
 
         public override View GetDropDownView(int position, View convertView, ViewGroup parent)
         {
-            View txtViewOpcao = convertView;
+            View txtViewOpcao = convertView ?? GetView(position, convertView, parent);
             TextView tmp = (TextView)txtViewOpcao;
             
             // The placeholder row is drawn grey so it looks unselectable, matching IsEnabled; all
@@ -70,6 +70,7 @@ namespace FCMNotifications
             {
                 holder = new SpinAdapterViewHolder();
                 var inflater = context.GetSystemService(Context.LayoutInflaterService).JavaCast<LayoutInflater>();
+                txtViewOpcao = inflater.Inflate(Resource.Layout.spinner_item, parent, false);
                 // The holder is stored in the view's Tag so a recycled view is recognised on later
                 // calls and not set up again.
                 txtViewOpcao.Tag = holder;
