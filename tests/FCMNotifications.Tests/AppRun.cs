@@ -38,10 +38,12 @@ namespace FCMNotifications.Tests
             return run;
         }
 
-        public void StartServer()
+        /// <summary>Starts the server on the run's port; edit changes the seed once more for this start.</summary>
+        public void StartServer(Action<JsonObject> edit = null)
         {
             var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(Bin, "seed.json"))).AsObject();
             seedEdit?.Invoke(seed);
+            edit?.Invoke(seed);
             var file = Path.Combine(DataDir, "seed.json");
             File.WriteAllText(file, seed.ToJsonString());
             Server = CompanyServer.Server.StartAsync("http://127.0.0.1:" + port, file).GetAwaiter().GetResult();

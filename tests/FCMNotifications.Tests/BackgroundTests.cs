@@ -106,6 +106,7 @@ namespace FCMNotifications.Tests
             Idle("btnScreenImages");
             run.Send("click btnSend");
             run.WaitForScreen(s => s.Contains("[screen] MainActivity"), "the main screen");
+            Idle("relativeLayout3");
             run.Send("click Thread2");
             FormTests.FillReading(run);
             run.Send("click button2asupi");

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace FCMNotifications.Tests
@@ -62,7 +63,7 @@ namespace FCMNotifications.Tests
         [Fact]
         public void ValueRulesAndRequiredFieldsStopTheForm()
         {
-            using var run = AppRun.Start();
+            using var run = AppRun.Start(seed => seed["eventos"][2]["labels"] = string.Join("*", ((string)seed["eventos"][2]["labels"]).Split('*').Take(17)));
             run.SignIn();
             FillInspection(run);
             run.Send("type edtText10 XYZ");
@@ -96,6 +97,15 @@ namespace FCMNotifications.Tests
             var events = (string)run.Stored("EventsSaves").Single()["JSONSave"];
             Assert.Contains("§1000»1600[", events);
             Assert.Contains("§0«50[", events);
+
+            // An event with fewer than 20 labels is still shown and sent.
+            run.WaitForScreen(s => s.Contains("[screen] MainActivity"), "the main screen");
+            run.Send("click Thread3");
+            run.WaitForLine("[dialog] Nao foi encontrado 20 parametros : 17");
+            run.Send("dialog OK");
+            run.Send("type edtText10 sem rotulos");
+            run.Send("click button1");
+            Assert.Equal("sem rotulos", (string)run.WaitForRecord("insert.asp", r => (string)r["evento"] == "3")["c2"]);
         }
 
         [Fact]
@@ -105,13 +115,27 @@ namespace FCMNotifications.Tests
             run.SignIn();
             run.Send("click Thread2");
             run.WaitForScreen(s => s.Contains("[screen] EventForm"), "the form");
+            int Scans() => run.Lines.Count(l => l.StartsWith("[camera]"));
             run.Send("longclick edtText10");
             run.WaitForLine("[camera] scanning");
+            run.Send("scan 42");
+            run.WaitForScreen(s => s.Contains("edtText10 \"42\""), "the short code");
+            run.Send("longclick edtText10");
+            run.Until(Scans, n => n == 2, "the second scan");
             run.Send("scan 123456789");
             var screen = run.WaitForScreen(s => s.Contains("[screen] OpenHTML"), "the manual");
             Assert.Contains("webView1 html=\"<html><body><h1>Prensa 1</h1>", screen);
             run.Send("back");
             Assert.Contains("edtText10 \"123456789\"", run.WaitForScreen(s => s.Contains("[screen] EventForm"), "the form"));
+
+            // Back during a scan ends it without starting another.
+            run.Send("dialog OK");
+            run.Send("longclick edtText10");
+            run.Until(Scans, n => n == 3, "the third scan");
+            run.Send("back");
+            run.WaitForScreen(s => s.Contains("[screen] MainActivity"), "the main screen");
+            Assert.Equal(3, Scans());
+            Assert.DoesNotContain(run.Lines, l => l.StartsWith("[crash]"));
         }
 
         [Fact]
@@ -120,6 +144,8 @@ namespace FCMNotifications.Tests
             using var run = AppRun.Start();
             var photo = Path.Combine(run.DataDir, "foto.jpg");
             File.WriteAllBytes(photo, Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray());
+            var photo2 = Path.Combine(run.DataDir, "foto2.jpg");
+            File.WriteAllBytes(photo2, new byte[2000]);
             run.SignIn();
             run.Send("click Thread2");
             run.WaitForScreen(s => s.Contains("[screen] EventForm"), "the form");
@@ -127,11 +153,15 @@ namespace FCMNotifications.Tests
             run.WaitForLine("[activity] chooser: Select Picture");
             run.Send("pick " + photo);
             Assert.Contains("imageView6 [bitmap 3000 bytes]", run.Screen());
+            run.Send("click imageView7");
+            run.Send("pick " + photo2);
             FillReading(run);
             run.Send("click button1");
-            var image = run.WaitForRecord("saveimg.asp");
-            Assert.Equal(3000, (int)image["bytes"]);
-            Assert.Equal((string)image["chave"], (string)run.WaitForRecord("insert.asp")["c11"]);
+            var sent = run.WaitForRecord("insert.asp");
+            var images = run.Until(() => run.Server.RecordsOf("saveimg.asp"), r => r.Count == 2, "both pictures");
+            Assert.Equal((string)sent["c11"], (string)images.Single(i => (int)i["bytes"] == 3000)["chave"]);
+            Assert.Equal((string)sent["c15"], (string)images.Single(i => (int)i["bytes"] == 2000)["chave"]);
+            Assert.DoesNotContain(run.Lines, l => l.StartsWith("[dialog] Erro !"));
         }
 
         [Fact]
@@ -176,6 +206,22 @@ namespace FCMNotifications.Tests
             run.Send("click btnNext");
             var sent = run.WaitForRecord("insert.asp", r => r["quiz2_op"] != null);
             Assert.Equal(("21*22*", "2*1*"), ((string)sent["quiz2_id"], (string)sent["quiz2_op"]));
+
+            // A project with no quiz left asks for a choice instead of failing.
+            run.WaitForScreen(s => s.Contains("[screen] MainActivity"), "the main screen");
+            run.StopServer();
+            run.StartServer(seed => seed["quiz2"] = new JsonArray());
+            run.Send("click helpOn");
+            run.Until(() => (string)run.Stored("QuizSave").Single()["JSONSave"], j => !j.Contains("P1"), "the synced quizzes");
+            run.Login("joao", "1234");
+            run.Send("click Thread2");
+            run.WaitForScreen(s => s.Contains("[screen] EventForm"), "the form");
+            FillReading(run);
+            run.Send("click button2asupi");
+            run.WaitForScreen(s => s.Contains("[screen] QuizActivity"), "the quiz");
+            run.Send("click btnNext");
+            run.Until(() => run.Lines.Count(l => l.Contains("Escolha uma das alternativas")), n => n == 2, "the request for a choice");
+            Assert.DoesNotContain(run.Lines, l => l.StartsWith("[crash]"));
         }
     }
 }

@@ -8,7 +8,11 @@ namespace FCMNotifications.Tests
         [Fact]
         public void MainScreenShowsTheUsersProjectEventsMessagesAndReportsTheLogin()
         {
-            using var run = AppRun.Start(seed => seed["localization"]["second"] = 1, "FCM_GPS=-23.5,-46.6,20");
+            using var run = AppRun.Start(seed =>
+            {
+                seed["localization"]["second"] = 1;
+                seed["localization"]["timeReaload"] = 3;
+            }, "FCM_GPS=-23.5,-46.6,20");
             var screen = run.SignIn();
             Assert.Contains("top \"João Silva  - P1\"", screen);
             Assert.Contains("textViewDeviceID \"ID DISPOSITIVO: TABLET01&nsr=", screen);
@@ -27,6 +31,11 @@ namespace FCMNotifications.Tests
             run.Send("click btnSettings");
             run.WaitForLine("[intent] view http://portal.example/app/painel.asp?disp=$TABLET01&nsr=");
             run.WaitForScreen(s => s.Contains("some \"72\" color=#FFFF0000") && s.Contains("saveCountTxt \"" + run.Stored("DBRequests").Count + "\""), "the speed in red and the pending count");
+
+            // The reload brings one event less: its button goes.
+            run.StopServer();
+            run.StartServer(seed => seed["eventos"].AsArray().RemoveAt(2));
+            run.WaitForScreen(s => s.Contains("Thread3 (invisible)"), "the reloaded events");
         }
 
         [Fact]

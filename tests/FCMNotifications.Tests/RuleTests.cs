@@ -1,13 +1,17 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using FCMNotifications.Controllers;
+using FCMNotifications.Models;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Realms;
 using Xunit;
 
 namespace FCMNotifications.Tests
@@ -76,6 +80,44 @@ namespace FCMNotifications.Tests
             Assert.Null(await rest.GetFromServer("GET", "denied.asp", null));
             Assert.Null(await rest.GetFromServer("GET", "null.asp", null));
             Assert.Equal(HttpStatusCode.InternalServerError, (await rest.GetFromServer("GET", "broken.asp", null)).StatusCode);
+        }
+
+        [Fact]
+        public async Task QueuedRequestsLeaveTheQueueOnceSentAndStayFromTheFirstRefusal()
+        {
+            Environment.SetEnvironmentVariable("FCM_DATA_DIR", Directory.CreateTempSubdirectory("fcm-queue-").FullName);
+            var asked = new ConcurrentQueue<string>();
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            await using var server = builder.Build();
+            server.Map("/app/{page}", (string page) =>
+            {
+                asked.Enqueue(page);
+                return page == "b.asp" ? Results.Text("{\"error\":\"fora do ar\"}", statusCode: 503) : Results.Text("{\"error\":\"V\"}");
+            });
+            await server.StartAsync();
+            HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
+
+            string Resend(Action send)
+            {
+                var realm = Realm.GetInstance();
+                realm.Write(() =>
+                {
+                    realm.RemoveAll<DBRequests>();
+                    foreach (var page in new[] { "a", "b", "c" }) realm.Add(new DBRequests { URLRequest = page + ".asp?x=1" });
+                });
+                int before = asked.Count;
+                Task.Run(send);
+                for (int i = 0; i < 100 && asked.Count < before + 2; i++) Thread.Sleep(100);
+                Thread.Sleep(500);
+                return string.Concat(Realm.GetInstance().All<DBRequests>().Select(r => r.URLRequest[0]));
+            }
+            var setup = new MessageSetup(5, new SignInAndLogin());
+            setup.timer.Stop();
+            Assert.Equal("bc", Resend(setup.SendRequests));
+            var signIn = new SignInAndLogin();
+            Assert.Equal("bc", Resend(() => { for (int i = 0; i <= 300; i++) signIn.SendRequests(); }));
+            Assert.DoesNotContain("c.asp", asked);
         }
     }
 }

@@ -17,6 +17,22 @@ namespace FCMNotifications.Tests
             run.Send("click delDevBtn");
             var screen = run.WaitForScreen(s => s.Contains("TextView \"TABLET02\""), "the server's device list");
             Assert.Contains("TextView \"TABLET01\"", screen);
+            run.Send("select myListView 1");
+            run.WaitForScreen(s => s.Contains("txtCounterGPS \"TABLET02\""), "sign-in with the picked id");
+            Assert.StartsWith("TABLET02&nsr=", (string)run.Stored("DeviceID").Single()["idDev"]);
+
+            // Without the server's list the id can still be typed.
+            run.StopServer();
+            run.Send("click delDevBtn");
+            run.WaitForScreen(s => s.Contains("EditText deviceIdChangeably \"\""), "the id box");
+            run.Send("type deviceIdChangeably TABLET03");
+            run.Send("click ayButton");
+            run.WaitForScreen(s => s.Contains("txtCounterGPS \"TABLET03\""), "sign-in with the typed id");
+
+            using var noAutoTime = AppRun.Start(null, "FCM_AUTOTIME=0");
+            noAutoTime.WaitForLine("[dialog]  AVISO !: Ops, data e hora automáticas não estão ativas");
+            noAutoTime.WaitForScreen(s => s.Contains("[screen] DeviceIdSettings"), "the device-id screen");
+            Assert.DoesNotContain(noAutoTime.Lines, l => l.StartsWith("[crash]"));
         }
 
         [Fact]
