@@ -56,7 +56,7 @@ namespace FCMNotifications
 
         async void SetLoginOut()
         {
-            string URLSet = "login.asp?pwd=YOUR_API_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + userID + "&disp=" + GeneralAppInfo.DeviceId + "&login=0&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt;
+            string URLSet = "login.asp?pwd=YOUR_API_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + System.Uri.EscapeDataString(userID) + "&disp=" + GeneralAppInfo.DeviceId + "&login=0&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt;
             NetworkREST NetWork = new NetworkREST();
             User user = new User();
 
@@ -130,7 +130,7 @@ namespace FCMNotifications
             {
                 NetworkREST NetWork = new NetworkREST();
 
-                var ConfirmEditPass = await NetWork.GetFromServer("GET", "http://www.bridanex.com.br:80/app/pass.asp?pwd=YOUR_API_PASSWORD&iduser=" + userID + "&ns=" + System.Uri.EscapeDataString(NewPassword.Text ?? "") + "&disp=" + SignInAndLogin.DeviceId, this);
+                var ConfirmEditPass = await NetWork.GetFromServer("GET", "http://www.bridanex.com.br:80/app/pass.asp?pwd=YOUR_API_PASSWORD&iduser=" + System.Uri.EscapeDataString(userID) + "&ns=" + System.Uri.EscapeDataString(NewPassword.Text ?? "") + "&disp=" + SignInAndLogin.DeviceId, this);
 
                 if (ConfirmEditPass.IsSuccessStatusCode == true)
                 {
