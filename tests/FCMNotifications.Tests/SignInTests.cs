@@ -85,13 +85,13 @@ namespace FCMNotifications.Tests
         [Fact]
         public void PasswordResetRequestMarksTheUserOnTheServer()
         {
-            using var run = AppRun.Start();
+            using var run = AppRun.Start(seed => seed["users"][0]["chave"] = "joao+campo");
             run.Register();
-            run.Send("type User joao");
+            run.Send("type User joao+campo");
             run.Send("click btnMore");
             run.WaitForLine("[dialog] Deseja resetar sua senha ? [Sim] [Não]");
             run.Send("dialog Sim");
-            Assert.Equal("joao", (string)run.WaitForRecord("reset.asp")["iduser"]);
+            Assert.Equal("joao+campo", (string)run.WaitForRecord("reset.asp")["iduser"]);
             run.WaitForLine("[dialog] Sucesso !: Pedido de nova senha registrado para João Silva");
             run.Until(() => (string)run.Stored("AllUsersSTRING").Single()["AllJSON"], j => j.Contains("\"resetpass\":\"Verdadeiro\",\"exibebtn\":\"Verdadeiro\""), "the refreshed users");
         }
