@@ -216,8 +216,6 @@ namespace FCMNotifications
             if (e.Position > 0)
             {
                 var sendersp = sender as ListView;
-                View[] midrop = new View[] { vs[0], vs[1], vs[2], vs[3], vs[4], vs[5], vs[6], vs[7], vs[8], vs[9], vs[10], vs[11], vs[12], vs[13], vs[14], vs[15], vs[16], vs[17], vs[18], vs[19] };
-
                 dropDownMenus[indexOfDropdown].TransitionName = sendersp.GetItemAtPosition(e.Position).ToString();
 
                 if (!string.IsNullOrEmpty(sendersp.TransitionName))
