@@ -72,7 +72,7 @@ namespace FCMNotifications
 
         private void CreateNotificationChannel()
         {
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 string name = CHANNEL_ID;
                 string description = CHANNEL_ID;

@@ -18,7 +18,7 @@ namespace FCMNotifications.Controllers
         {
             AlertDialog alert = new AlertDialog.Builder(act).Create();
             alert.SetTitle(tittle);
-            alert.SetIcon(17301543);
+            alert.SetIcon(Android.Resource.Drawable.IcDialogAlert);
             alert.SetMessage(messageSend);
             alert.SetButton("OK", (s, ev) =>
             {

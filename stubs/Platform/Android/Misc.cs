@@ -17,6 +17,11 @@ namespace Android
             public const int SimpleListItem1 = 17367043;
             public const int SimpleListItemMultipleChoice = 17367059;
         }
+
+        public static class Drawable
+        {
+            public const int IcDialogAlert = 17301543;
+        }
     }
 }
 
