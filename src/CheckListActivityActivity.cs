@@ -255,7 +255,6 @@ namespace FCMNotifications
         {
             NetworkREST networkREST = new NetworkREST();
             MainActivity.setMessagesAtCurrentTime.currentTimeLogoff = 0;
-            User u = new User();
             // Answers are joined with '*', and '+' separates the id list from the escaped
             // free-text box. Example: ids 3 and 7 with answers 1 and 0 give quiz1_id=3*7*+text and
             // quiz1_op=1*0*.

@@ -159,7 +159,6 @@ namespace FCMNotifications
                 { 
                     string Interno = tokenValue.FirstOrDefault().TokenFirebases;
                     NetworkREST networkREST = new NetworkREST();
-                    User u = new User();
 
                     HttpResponseMessage responseFromAPI = await networkREST.GetFromServer("GET", GeneralAppInfo.ENDPOINT_SET_TOKEN_ON.Replace("&disp=","&disp="+Uri.EscapeDataString(IdDevicer ?? string.Empty)) + Interno , null);
                 }

@@ -1436,8 +1436,7 @@ namespace FCMNotifications
 
                 var respStr = JsonConvert.SerializeObject(MainActivity.allGettedEvents);
 
-                Realm realm;
-                realm = Realm.GetInstance();
+                var realm = Realm.GetInstance();
                 realm.Write(() =>
                 {
                     EventsSaves newEvents = new EventsSaves();
@@ -1642,7 +1641,6 @@ namespace FCMNotifications
             else if (ValidateCampsListValues())
             {
                 var rest = new NetworkREST();
-                var us = new User();
 
                 var getTempoDate = vs[0] as EditText;
                 string tempDT = "";

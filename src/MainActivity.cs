@@ -148,7 +148,7 @@ namespace FCMNotifications
             if (areLogged())
             {
 
-                ShowButtonLink = (string)Intent.GetStringExtra("MyData") ?? "Data not available";
+                ShowButtonLink = Intent.GetStringExtra("MyData") ?? "Data not available";
 
                 // ctx must be set before ReturnOn, which can call ctx.FinishAndRemoveTask.
                 ctx = this;
@@ -350,7 +350,7 @@ namespace FCMNotifications
                 // fails.
                 ReturnOn(); // Carrega todos os eventos do dia
 
-                SaveRequests save = new SaveRequests();
+                new SaveRequests();
                 SetToolBar();
                 ShowMessagesNotifys();
                 SetLoginOn();
@@ -760,7 +760,6 @@ namespace FCMNotifications
         private async void SendYourLWeight(string timming, string peso)
         {
             NetworkREST net = new NetworkREST();
-            User getEvents = new User();
 
             string urlThis = GeneralAppInfo.ENDPOINT_SET_WEIGHT + peso + "&dt=" + timming;
 
@@ -1153,7 +1152,6 @@ namespace FCMNotifications
         bool msgExists(string msgStr)
         {
             var realm = Realms.Realm.GetInstance();
-            Msg msg = new Msg();
             var selectTask = realm.All<MsgsDBSaves>().Where(e => e.message == msgStr).FirstOrDefault();
             if (selectTask == null)
             {
@@ -1257,7 +1255,6 @@ namespace FCMNotifications
         async void SetLoginOn()
         {
             NetworkREST net = new NetworkREST();
-            User getEvents = new User();
 
             // DateTime.Now.ToString() follows the device culture and is not URL-encoded.
             string urlThis = ENDPOINT_LOGIN + "&dt=" + DateTime.Now.ToString() + "&iduser=" + userId + "&disp=" + GeneralAppInfo.DeviceId + "&login=1&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt;
@@ -1319,7 +1316,6 @@ namespace FCMNotifications
 
             string urlThis = ENDPOINT_LOGIN + "&dt=" + DateTime.Now.ToString() + "&iduser=" + userId + "&disp=" + GeneralAppInfo.DeviceId + "&login=0&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt;
             NetworkREST net = new NetworkREST();
-            User getEvents = new User();
             loadScreenWheel.Visibility = ViewStates.Visible;
 
             var URLSet = GeneralAppInfo.baseNetwork_URL + urlThis;
@@ -1574,7 +1570,7 @@ namespace FCMNotifications
             lbl = loged.FirstOrDefault().lblUser;
             urlOpen = loged.FirstOrDefault().UserURL;
 
-            var inatanci = new GeneralAppInfo();
+            new GeneralAppInfo();
             return true;
         }
 

@@ -106,8 +106,7 @@ namespace FCMNotifications
                         {
                             if (a != null)
                             {
-                                DateTime dt = new DateTime() ;
-                                DateTime.TryParse(a.dt, out dt);
+                                DateTime.TryParse(a.dt, out DateTime dt);
 
                                 if (((dt <= DateTime.Now) && string.IsNullOrWhiteSpace(a.areUsed)) || ((dt <= DateTime.Now) && a.areUsed != "t"))
                                 {
@@ -172,7 +171,7 @@ namespace FCMNotifications
                     longt = allLocales.FirstOrDefault().longt;
                     GeneralAppInfo.lat = lat;
                     GeneralAppInfo.longt = longt;
-                    GeneralAppInfo generalAppInfo = new GeneralAppInfo();
+                    new GeneralAppInfo();
                 }
                 else
                 {
@@ -180,7 +179,7 @@ namespace FCMNotifications
                     longt = "0";
                     GeneralAppInfo.lat = lat;
                     GeneralAppInfo.longt = longt;
-                    GeneralAppInfo generalAppInfo = new GeneralAppInfo();
+                    new GeneralAppInfo();
                 }
             }
             catch { }

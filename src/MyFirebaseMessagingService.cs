@@ -47,7 +47,7 @@ namespace FCMNotifications
                 {
                     DeviceId = allLocales.FirstOrDefault().idDev;
                     GeneralAppInfo.DeviceId = DeviceId;
-                    GeneralAppInfo generalAppInfo = new GeneralAppInfo();
+                    new GeneralAppInfo();
                 }
             }
             catch { }

@@ -367,7 +367,6 @@ namespace FCMNotifications
         {
             MainActivity.setMessagesAtCurrentTime.currentTime = 0;
             NetworkREST NetWork = new NetworkREST();
-            User user = new User();
             string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + Uri.EscapeDataString(DateTime.Now.ToString()) + "&evento=" + Uri.EscapeDataString(event_name) + "&quiz2_id=";
             try
             {

@@ -58,7 +58,6 @@ namespace FCMNotifications
         {
             string URLSet = "login.asp?pwd=YOUR_API_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + System.Uri.EscapeDataString(userID) + "&disp=" + GeneralAppInfo.DeviceId + "&login=0&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt;
             NetworkREST NetWork = new NetworkREST();
-            User user = new User();
 
             string UrlLogin = GeneralAppInfo.baseNetwork_URL + URLSet;
 
@@ -105,7 +104,7 @@ namespace FCMNotifications
                 }
                 else
                 {
-                    androidAllUseClass.showMessagePopUp(this, "Erro !", "Os campos Nova Senha e Confirmação da Senha não correspondem"); ;
+                    androidAllUseClass.showMessagePopUp(this, "Erro !", "Os campos Nova Senha e Confirmação da Senha não correspondem");
                 }
             }
             else
@@ -134,7 +133,7 @@ namespace FCMNotifications
 
                 if (ConfirmEditPass.IsSuccessStatusCode == true)
                 {
-                    androidAllUseClass.showMessagePopUp(this, "Sucesso !", "Senha alterada com sucesso !"); ;
+                    androidAllUseClass.showMessagePopUp(this, "Sucesso !", "Senha alterada com sucesso !");
                     MainActivity.ctx?.FinishAndRemoveTask();
                     SignInAndLogin.login.FinishAndRemoveTask();
                     StartActivity(typeof(SignInAndLogin));
@@ -142,7 +141,7 @@ namespace FCMNotifications
                 }
                 else
                 {
-                    androidAllUseClass.showMessagePopUp(this, "ERRO ENCONTRADO", await ConfirmEditPass.Content.ReadAsStringAsync()); ;
+                    androidAllUseClass.showMessagePopUp(this, "ERRO ENCONTRADO", await ConfirmEditPass.Content.ReadAsStringAsync());
                 }
 
 

@@ -90,7 +90,6 @@ namespace FCMNotifications
             visibilityFlagsF |= (int)SystemUiFlags.HideNavigation;
             visibilityFlagsF |= (int)SystemUiFlags.Fullscreen;
             Window.DecorView.SystemUiVisibility = (StatusBarVisibility)visibilityFlagsF;
-            var b = TimeZoneInfo.Local;
 
 
             // Set our view from the "main" layout resource
@@ -378,7 +377,6 @@ namespace FCMNotifications
         private async void SendAppClose(int stateInt)
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             string urlThis = GeneralAppInfo.ENDPOINT_SET_APP_CLOSE;
             try
             {
@@ -397,7 +395,6 @@ namespace FCMNotifications
                 countageRequests = 0;
                 var breakSequence = false;
                 NetworkREST rest = new NetworkREST();
-                User user = new User();
 
 
                 try
@@ -510,7 +507,7 @@ namespace FCMNotifications
 
                 if (location != null)
                 {
-                    try { double ghkCalculate = double.Parse("0,0"); } catch { Android.Widget.Toast.MakeText(this, "ERRADOOOOOOOOOOOOOOO", ToastLength.Short).Show(); }
+                    try { double.Parse("0,0"); } catch { Android.Widget.Toast.MakeText(this, "ERRADOOOOOOOOOOOOOOO", ToastLength.Short).Show(); }
 
 
                     double appVel = 0;
@@ -518,7 +515,7 @@ namespace FCMNotifications
                     {
                         try
                         {
-                            appVel = (double)(location.Speed.Value * 3.6);
+                            appVel = location.Speed.Value * 3.6;
 
                             try
                             {
@@ -631,7 +628,6 @@ namespace FCMNotifications
         private void SendYourLocalization(string localLat, string localLongt, string timming, string peso)
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
 
             string urlThis = GeneralAppInfo.ENDPOINT_SET_LOCALIZATION_ON + "&lat=" + localLat + "&lon=" + localLongt + "&dt=" + timming;
             GeneralAppInfo.lat = localLat;
@@ -663,7 +659,6 @@ namespace FCMNotifications
         private async void GetTimInstanceForGps()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_SET_LOCALIZATION_INFO,this);
@@ -758,7 +753,6 @@ namespace FCMNotifications
         async void GetDispImage()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 HttpResponseMessage response = await rest.GetFromServer("GET",GeneralAppInfo.ENDPOINT_GET_IMAGE_RESOURCE, this);
@@ -767,7 +761,6 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
                     ImgSource item = JsonConvert.DeserializeObject<ImgSource>(responseStr);
                     SetOnImageView(item.img);
@@ -781,7 +774,7 @@ namespace FCMNotifications
                         _realm.RemoveAll<ImageSaves>();
                         var eventSave = new ImageSaves
                         {
-                            saveStrBASE = respStr
+                            saveStrBASE = responseStr
                         };
                         _realm.Add(eventSave, false);
                     });
@@ -954,7 +947,6 @@ namespace FCMNotifications
 
             DevicingIdSet();
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             loadScreenWheel.Visibility = ViewStates.Visible;
             try
             {
@@ -963,9 +955,8 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
                     loadScreenWheel.Visibility = ViewStates.Gone;
-                    if (!string.IsNullOrEmpty(respStr))
+                    if (!string.IsNullOrEmpty(responseStr))
                     {
                         try
                         {
@@ -977,7 +968,7 @@ namespace FCMNotifications
                                 _realm.RemoveAll<EventsSaves>();
                                 var eventSave = new EventsSaves
                                 {
-                                    JSONSave = respStr
+                                    JSONSave = responseStr
                                 };
                                 _realm.Add(eventSave, false);
                             });
@@ -1009,7 +1000,6 @@ namespace FCMNotifications
         private async void GetQuizzes()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_GET_QUIZ_LABELS_GAME_QUIZ, this);
@@ -1017,7 +1007,6 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
                     Quiz2List item = JsonConvert.DeserializeObject<FCMNotifications.Controllers.Quiz2List>(responseStr);
                     if (item != null)
@@ -1032,7 +1021,7 @@ namespace FCMNotifications
                                 _realm.RemoveAll<QuizSave>();
                                 var eventSave = new QuizSave
                                 {
-                                    JSONSave = respStr
+                                    JSONSave = responseStr
                                 };
                                 _realm.Add(eventSave, false);
                             });
@@ -1063,7 +1052,6 @@ namespace FCMNotifications
         private async void GetCheckList()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             loadScreenWheel.Visibility = ViewStates.Visible;
             try
             {
@@ -1072,7 +1060,6 @@ namespace FCMNotifications
                 {
                     loadScreenWheel.Visibility = ViewStates.Gone;
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
                     Quiz1Alternatives item = JsonConvert.DeserializeObject<FCMNotifications.Controllers.Quiz1Alternatives>(responseStr);
                     if (item != null)
@@ -1087,7 +1074,7 @@ namespace FCMNotifications
                                 _realm.RemoveAll<CheckListingSave>();
                                 var eventSave = new CheckListingSave
                                 {
-                                    JSONSave = respStr
+                                    JSONSave = responseStr
                                 };
                                 _realm.Add(eventSave, false);
                             });
@@ -1118,7 +1105,6 @@ namespace FCMNotifications
         private async void GetLabelsOfEvents()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_GET_LABELS, this);
@@ -1126,7 +1112,6 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
                     FCMNotifications.Controllers.AllLabels item = JsonConvert.DeserializeObject<FCMNotifications.Controllers.AllLabels>(responseStr);
                     if (item != null)
@@ -1141,7 +1126,7 @@ namespace FCMNotifications
                                 _realm.RemoveAll<SaveLabelsEvents>();
                                 var eventSave = new SaveLabelsEvents
                                 {
-                                    JSONSave = respStr
+                                    JSONSave = responseStr
                                 };
                                 _realm.Add(eventSave, false);
                             });
@@ -1164,7 +1149,6 @@ namespace FCMNotifications
         private async void GetDropDowns()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_GET_ALL_DROPS, this);
@@ -1172,7 +1156,6 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
                     FCMNotifications.Controllers.All_Drops item = JsonConvert.DeserializeObject<FCMNotifications.Controllers.All_Drops>(responseStr);
                     if (item != null)
@@ -1189,7 +1172,7 @@ namespace FCMNotifications
                             _realm.RemoveAll<DropDownsOptions>();
                             var eventSave = new DropDownsOptions
                             {
-                                JSONSave = respStr
+                                JSONSave = responseStr
                             };
                             _realm.Add(eventSave, false);
                         });
@@ -1208,7 +1191,6 @@ namespace FCMNotifications
         private async void GetOptionsQuiz()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 HttpResponseMessage response = await rest.GetFromServer("GET", GeneralAppInfo.ENDPOINT_GET_QUIZ_LABELS_BUTTONS, this);
@@ -1216,7 +1198,6 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
                     FCMNotifications.Controllers.lblsQuiz item = JsonConvert.DeserializeObject<FCMNotifications.Controllers.lblsQuiz>(responseStr);
                     if(atualizateHTMLs == "True")
@@ -1237,7 +1218,7 @@ namespace FCMNotifications
                             _realm.RemoveAll<SaveLabelsQuiz>();
                             var eventSave = new SaveLabelsQuiz
                             {
-                                JSONSave = respStr
+                                JSONSave = responseStr
                             };
                             _realm.Add(eventSave, false);
                         });
@@ -1256,7 +1237,6 @@ namespace FCMNotifications
         private async void GethtmlsSources()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
 
@@ -1267,7 +1247,6 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
                     try
                     {
                         Realms.Realm _realm = Realms.Realm.GetInstance();
@@ -1278,7 +1257,7 @@ namespace FCMNotifications
                             _realm.RemoveAll<HTMLSaves>();
                             var eventSave = new HTMLSaves
                             {
-                                html = respStr
+                                html = responseStr
                             };
                             _realm.Add(eventSave, false);
                         });
@@ -1296,7 +1275,6 @@ namespace FCMNotifications
         private async void GetMsg()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
 
             loadScreenWheel.Visibility = ViewStates.Visible;
 
@@ -1307,10 +1285,9 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
                     try
                     {
-                        var msgEr = JsonConvert.DeserializeObject<AllMsgs>(respStr);
+                        var msgEr = JsonConvert.DeserializeObject<AllMsgs>(responseStr);
                     } catch
                     { }
                     loadScreenWheel.Visibility = ViewStates.Gone;
@@ -1324,7 +1301,7 @@ namespace FCMNotifications
                             _realm.RemoveAll<AllMsgsSave>();
                             var eventSave = new AllMsgsSave
                             {
-                                JSONSame = respStr
+                                JSONSame = responseStr
                             };
                             _realm.Add(eventSave, false);
                         });
@@ -1364,9 +1341,8 @@ namespace FCMNotifications
                 {
 
                     string responseStr = await response.Content.ReadAsStringAsync();
-                    string respStr = responseStr;
 
-                    AllUsersGet msgError = JsonConvert.DeserializeObject<AllUsersGet>(respStr);
+                    AllUsersGet msgError = JsonConvert.DeserializeObject<AllUsersGet>(responseStr);
                     loadScreenWheel.Visibility = ViewStates.Gone;
                     GetMessage();
 
@@ -1381,7 +1357,7 @@ namespace FCMNotifications
                             _realm.RemoveAll<AllUsersSTRING>();
                             var eventSave = new AllUsersSTRING
                             {
-                                AllJSON = respStr
+                                AllJSON = responseStr
                             };
                             _realm.Add(eventSave, false);
                         });
@@ -1420,7 +1396,6 @@ namespace FCMNotifications
                 {
                     string token = tokens.FirstOrDefault().TokenFirebases;
                     NetworkREST rest = new NetworkREST();
-                    User user = new User();
 
                     var reponse = await rest.GetFromServer("GET",GeneralAppInfo.ENDPOINT_SET_TOKEN_ON + token, null);
                     if (reponse.IsSuccessStatusCode)
@@ -1441,7 +1416,6 @@ namespace FCMNotifications
         public async void GetMessage()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             
             try
             {

@@ -145,7 +145,6 @@ namespace FCMNotifications.Controllers
         public async void GetMessage()
         {
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 FindLocale();
@@ -199,7 +198,6 @@ namespace FCMNotifications.Controllers
         {
             Boolean breakSequence = false;
             NetworkREST rest = new NetworkREST();
-            User user = new User();
             try
             {
                 Realm _realm = Realm.GetInstance();

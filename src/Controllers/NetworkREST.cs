@@ -54,10 +54,9 @@ namespace FCMNotifications.Controllers
             
             try {
                 NetworkREST.numberRequisitions++;
-                HttpResponseMessage response = new HttpResponseMessage();
                 endPoint = endPoint.Replace("iduser=2345&disp=AS45D4", "iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId);
 
-                response = await client.GetAsync(endPoint);
+                HttpResponseMessage response = await client.GetAsync(endPoint);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -98,7 +97,7 @@ namespace FCMNotifications.Controllers
         {
             try
             {
-                 HttpResponseMessage response = new HttpResponseMessage();
+                HttpResponseMessage response;
                 finalURL = finalURL.Replace("iduser=2345&disp=AS45D4", "iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId);
                 switch (methodType)
                 {
