@@ -422,14 +422,14 @@ namespace FCMNotifications
             {
                 try
                 {
-                    if (!String.IsNullOrWhiteSpace(GeneralAppInfo.some))
+                    if (!String.IsNullOrWhiteSpace(GeneralAppInfo.speedParameter))
                     {
                         var speed = FindViewById<TextView>(Resource.Id.some);
 
-                        // GeneralAppInfo.some is written by FindLocale as "&vel=" plus
+                        // GeneralAppInfo.speedParameter is written by FindLocale as "&vel=" plus
                         // Location.Speed. The "&vel=" prefix and any "(gs) " prefix are stripped,
                         // leaving only the number.
-                        string val = GeneralAppInfo.some.Replace("&vel=", "");
+                        string val = GeneralAppInfo.speedParameter.Replace("&vel=", "");
 
                         string val2 = val.Replace("(gs) ", "");
 
@@ -1186,7 +1186,7 @@ namespace FCMNotifications
                         {
                             // This stores the speed only when the fix reports one. Timer_Elapsed
                             // parses this string back.
-                            GeneralAppInfo.some = "&vel=" + location.Speed.Value.ToString();
+                            GeneralAppInfo.speedParameter = "&vel=" + location.Speed.Value.ToString();
                         }
                     }catch{
                         

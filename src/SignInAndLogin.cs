@@ -524,16 +524,16 @@ namespace FCMNotifications
                                     switch (GeneralAppInfo.currentUser.calibragem[0])
                                     {
                                         case ('-'):
-                                            var some = double.Parse(GeneralAppInfo.currentUser.calibragem.Replace("-", ""));
-                                            appVel = appVel - some;
+                                            var decrease = double.Parse(GeneralAppInfo.currentUser.calibragem.Replace("-", ""));
+                                            appVel = appVel - decrease;
                                             break;
                                         case ('+'):
-                                            var some1 = double.Parse(GeneralAppInfo.currentUser.calibragem.Replace("+", ""));
-                                            appVel = appVel + some1;
+                                            var increase = double.Parse(GeneralAppInfo.currentUser.calibragem.Replace("+", ""));
+                                            appVel = appVel + increase;
                                             break;
                                         case ('*'):
-                                            var some2 = double.Parse(GeneralAppInfo.currentUser.calibragem.Replace("*", ""));
-                                            appVel = appVel * some2;
+                                            var factor = double.Parse(GeneralAppInfo.currentUser.calibragem.Replace("*", ""));
+                                            appVel = appVel * factor;
                                             break;
 
 
@@ -560,18 +560,18 @@ namespace FCMNotifications
                                 lastVel = (float)appVel;
                             }
 
-                            GeneralAppInfo.some = "&vel=(gs) " + ((int)(appVel)).ToString();
+                            GeneralAppInfo.speedParameter = "&vel=(gs) " + ((int)(appVel)).ToString();
                         }
                         catch (Exception e)
                         {
-                            GeneralAppInfo.some = "&vel=" + ((int)(lastVel)).ToString();
+                            GeneralAppInfo.speedParameter = "&vel=" + ((int)(lastVel)).ToString();
 
                         }
 
                     }
                     else
                     {
-                        GeneralAppInfo.some = "&vel=" + ((int)(lastVel)).ToString();
+                        GeneralAppInfo.speedParameter = "&vel=" + ((int)(lastVel)).ToString();
                     }
 
                     allVels += "," + ((int)(appVel)).ToString();

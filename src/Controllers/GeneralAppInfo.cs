@@ -21,7 +21,7 @@ namespace FCMNotifications.Controllers
         public static String   logLogin                = "&loggeduser=0";
         public static int      messageTimeLimit;
         public static String   speed;
-        public static String   some                   = "&vel=";                                  
+        public static String   speedParameter          = "&vel=";                                  
         public static String   ENDPOINT_GET_DISPS      = "getdisp.asp?pwd=YOUR_DISP_PASSWORD&vnum=10.59";
         public static String   ENDPOINT_SET_MANUAIS_ON = "manuais.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59";
         public static String   ENDPOINT_SET_GET_TIMESCREEN_ON             = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId;
@@ -51,28 +51,28 @@ namespace FCMNotifications.Controllers
 
         public GeneralAppInfo()
         {
-            ENDPOINT_SET_LOCALIZATION_ON   = "localizationsave.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" + some + logLogin;
-            ENDPOINT_SET_LOCALIZATION_INFO = "localization.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" +  some + logLogin;
-            ENDPOINT_SET_TOKEN_ON          = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId +  some + "&vnum=10.59&token=";
-            ENDPOINT_SET_LOGIN_ON          = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&login=1&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_SET_LOGIN_OUT         = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&login=0&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_MSG_SYSTEM            = "msg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_USUARIO           = "user.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_LABELS            = "labels.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_QUIZ_LABELS_BUTTONS = "labelsq.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" + some;
-            ENDPOINT_GET_QUIZ_LABELS_ENUNCIATEDS = "quiz1.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" + some;
-            ENDPOINT_GET_QUIZ_LABELS_GAME_QUIZ = "quiz2.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_SET_LOCALIZATION_ON   = "localizationsave.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" + speedParameter + logLogin;
+            ENDPOINT_SET_LOCALIZATION_INFO = "localization.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" +  speedParameter + logLogin;
+            ENDPOINT_SET_TOKEN_ON          = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId +  speedParameter + "&vnum=10.59&token=";
+            ENDPOINT_SET_LOGIN_ON          = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&login=1&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_SET_LOGIN_OUT         = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&login=0&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_MSG_SYSTEM            = "msg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_USUARIO           = "user.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_LABELS            = "labels.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_QUIZ_LABELS_BUTTONS = "labelsq.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" + speedParameter;
+            ENDPOINT_GET_QUIZ_LABELS_ENUNCIATEDS = "quiz1.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" + speedParameter;
+            ENDPOINT_GET_QUIZ_LABELS_GAME_QUIZ = "quiz2.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
             ENDPOINT_POST_USUARIO          = "/api/Users";
-            ENDPOINT_GET_EVENTS            = "eventos.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_POST_FORM             = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_FORM              = "/api/Requests?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_CURRENTTIME_MESSAGE = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_CURRENTTIME_NOTIFICATION = "notify.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59" +  some;
-            ENDPOINT_GET_ALL_DROPS         = "dropsall.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_REEINSERT_PASSWORD = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
-            ENDPOINT_GET_IMAGE_RESOURCE     = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" +  some;
+            ENDPOINT_GET_EVENTS            = "eventos.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_POST_FORM             = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_FORM              = "/api/Requests?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_CURRENTTIME_MESSAGE = "intimemsg.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_CURRENTTIME_NOTIFICATION = "notify.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_ALL_DROPS         = "dropsall.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_REEINSERT_PASSWORD = "/api/MsgChats?iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
+            ENDPOINT_GET_IMAGE_RESOURCE     = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59" +  speedParameter;
             ENDPOINT_SET_GET_TIMESCREEN_ON   = "disp.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId;
-            ENDPOINT_SET_APP_CLOSE         = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&close=1&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  some;
+            ENDPOINT_SET_APP_CLOSE         = "login.asp?pwd=YOUR_PASSWORD&dt=" + DateTime.Now.ToString() + "&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&close=1&lat=" + lat + "&lon=" + longt + "&vnum=10.59" +  speedParameter;
             ENDPOINT_SET_WEIGHT             = "peso.asp?pwd=YOUR_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + DeviceId + "&lat=" + lat + "&lon=" + longt + "&vnum=10.59&peso=";
             ENDPOINT_SET_MANUAIS_ON        = "manuais.asp?pwd=YOUR_PASSWORD&disp=" + DeviceId + "&vnum=10.59";
         }

@@ -41,7 +41,7 @@ namespace FCMNotifications.Tests
                     GeneralAppInfo.currentUser = new User { calibragem = calibration };
                     Environment.SetEnvironmentVariable("FCM_GPS", "-23.5,-46.6," + metresPerSecond);
                     signIn.FindLocale();
-                    return GeneralAppInfo.some;
+                    return GeneralAppInfo.speedParameter;
                 }
                 Assert.Equal("&vel=(gs) 62", SpeedAt(new SignInAndLogin(), "-10", "20"));
                 Assert.Equal("&vel=(gs) 144", SpeedAt(new SignInAndLogin(), "*2", "20"));
