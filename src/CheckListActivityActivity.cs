@@ -31,8 +31,8 @@ namespace FCMNotifications
         private ListView lstQuizCheckList;
         Quiz1Alternatives someLabels;
 
-        private string event_name;
-        private string event_;
+        private string eventId;
+        private string eventName;
         private string ligationStr;
         /// <summary>
         /// Set by other screens so the next focus change reloads the questions from Realm instead
@@ -49,8 +49,8 @@ namespace FCMNotifications
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            event_name = Intent.GetStringExtra("MyData") ?? "Data not available";
-            event_ = Intent.GetStringExtra("eventName") ?? "Data not available";
+            eventId = Intent.GetStringExtra("MyData") ?? "Data not available";
+            eventName = Intent.GetStringExtra("eventName") ?? "Data not available";
             ligationStr = Intent.GetStringExtra("outId") ?? "Data not available";
 
             // Without this flag the screen would dim and sleep while the form waits for input.
@@ -75,8 +75,8 @@ namespace FCMNotifications
             timmingWait.Interval = 1000;
             timmingWait.Elapsed += TimmingWait_Elapsed;
             timmingWait.Start();
-            FindViewById<RelativeLayout>(Resource.Id.btnScreenDeselecteByUser).Touch += SignInAndLogin_Touch;
-            FindViewById<RelativeLayout>(Resource.Id.btnScreenImages).Touch += SignInAndLogin_Touch1;
+            FindViewById<RelativeLayout>(Resource.Id.btnScreenDeselecteByUser).Touch += Screen_Touch;
+            FindViewById<RelativeLayout>(Resource.Id.btnScreenImages).Touch += IdleScreen_Touch;
         }
 
         protected override void OnDestroy()
@@ -103,7 +103,7 @@ namespace FCMNotifications
             base.OnWindowFocusChanged(hasFocus);
         }
 
-        private void SignInAndLogin_Touch1(object sender, View.TouchEventArgs e)
+        private void IdleScreen_Touch(object sender, View.TouchEventArgs e)
         {
             
             // Only the first touch-down dismisses the overlay. Clearing areWaiting lets the timer
@@ -116,7 +116,7 @@ namespace FCMNotifications
             }
         }
 
-        private void SignInAndLogin_Touch(object sender, View.TouchEventArgs e)
+        private void Screen_Touch(object sender, View.TouchEventArgs e)
         {
             waitTimeCount = 0;
         }
@@ -180,15 +180,15 @@ namespace FCMNotifications
 
         private void TableBottomBar()
         {
-            FindViewById<ImageButton>(Resource.Id.btnReturn).Click += QuizActivity_Click;
-            FindViewById<ImageButton>(Resource.Id.btnSend).Click += QuizActivity_Click1;
-            FindViewById<ImageButton>(Resource.Id.btnLogOff).Click += QuizActivity_Click2;
+            FindViewById<ImageButton>(Resource.Id.btnReturn).Click += Return_Click;
+            FindViewById<ImageButton>(Resource.Id.btnSend).Click += Send_Click;
+            FindViewById<ImageButton>(Resource.Id.btnLogOff).Click += LogOff_Click;
         }
 
         /// <summary>
         /// Logging off ends the main and login tasks, then opens a fresh sign-in screen.
         /// </summary>
-        private void QuizActivity_Click2(object sender, EventArgs e)
+        private void LogOff_Click(object sender, EventArgs e)
         {
             MainActivity.ctx.FinishAndRemoveTask();
             SignInAndLogin.login.FinishAndRemoveTask();
@@ -200,7 +200,7 @@ namespace FCMNotifications
         /// The button is hidden and the flag cleared, so repeated taps send the form at most once
         /// per activity instance.
         /// </summary>
-        private void QuizActivity_Click1(object sender, EventArgs e)
+        private void Send_Click(object sender, EventArgs e)
         {
             FindViewById<ImageButton>(Resource.Id.btnSend).Visibility = ViewStates.Gone;
             if (notSended)
@@ -210,7 +210,7 @@ namespace FCMNotifications
             notSended = false;
         }
 
-        private void QuizActivity_Click(object sender, EventArgs e)
+        private void Return_Click(object sender, EventArgs e)
         {
             Finish();
         }
@@ -258,7 +258,7 @@ namespace FCMNotifications
             // Answers are joined with '*', and '+' separates the id list from the escaped
             // free-text box. Example: ids 3 and 7 with answers 1 and 0 give quiz1_id=3*7*+text and
             // quiz1_op=1*0*.
-            string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + Uri.EscapeDataString(DateTime.Now.ToString()) + "&evento=" + Uri.EscapeDataString(event_name) + "&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt + "&nid=" + Uri.EscapeDataString(ligationStr) + "&quiz1_id=";
+            string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + Uri.EscapeDataString(DateTime.Now.ToString()) + "&evento=" + Uri.EscapeDataString(eventId) + "&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt + "&nid=" + Uri.EscapeDataString(ligationStr) + "&quiz1_id=";
             string id_quizes = "";
             string id_quizes_op = "";
             int count = 0;
@@ -275,7 +275,7 @@ namespace FCMNotifications
             }
 
             Url += id_quizes + "+" + Uri.EscapeDataString(FindViewById<TextView>(Resource.Id.txtBox).Text ?? string.Empty) + "&quiz1_op=" + id_quizes_op;
-            MainActivity.lastEvent.Text = event_ + "  Feito em: " + DateTime.Now.ToString();
+            MainActivity.lastEvent.Text = eventName + "  Feito em: " + DateTime.Now.ToString();
             try
             {
                 SaveUser();

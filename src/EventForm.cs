@@ -151,9 +151,9 @@ namespace FCMNotifications
 
             btnGoToQuiz = FindViewById<Button>(Resource.Id.button2asupi);
 
-            var btnTirarFoto1 = FindViewById<Button>(Resource.Id.button1);
+            var btnSend = FindViewById<Button>(Resource.Id.button1);
 
-            btnTirarFoto1.Click += EventForm_Click;
+            btnSend.Click += EventForm_Click;
 
 
             fullEvent = JsonConvert.DeserializeObject<Evento>(othereventForm);
@@ -170,8 +170,8 @@ namespace FCMNotifications
             timmingWait.Elapsed += TimmingWait_Elapsed;
             timmingWait.Start();
 
-            FindViewById<RelativeLayout>(Resource.Id.relativeLayout3).Touch += SignInAndLogin_Touch;
-            FindViewById<RelativeLayout>(Resource.Id.browserLorting).Touch += SignInAndLogin_Touch1;
+            FindViewById<RelativeLayout>(Resource.Id.relativeLayout3).Touch += Screen_Touch;
+            FindViewById<RelativeLayout>(Resource.Id.browserLorting).Touch += IdleScreen_Touch;
 
             player = MediaPlayer.Create(this, Resource.Raw.radar);
             // End of Oncreate
@@ -267,7 +267,7 @@ namespace FCMNotifications
             base.OnWindowFocusChanged(hasFocus);
         }
 
-        private void SignInAndLogin_Touch1(object sender, View.TouchEventArgs e)
+        private void IdleScreen_Touch(object sender, View.TouchEventArgs e)
         {
             if (e.Event.Action == MotionEventActions.Down)
             {
@@ -277,7 +277,7 @@ namespace FCMNotifications
             }
         }
 
-        private void SignInAndLogin_Touch(object sender, View.TouchEventArgs e)
+        private void Screen_Touch(object sender, View.TouchEventArgs e)
         {
             waitTimeCount = 0;
         }
@@ -333,11 +333,11 @@ namespace FCMNotifications
 
         private void TableBottomBar()
         {
-            FindViewById<ImageButton>(Resource.Id.refreshListBdState).Click += QuizActivity_Click;
-            FindViewById<ImageButton>(Resource.Id.imageButton5).Click += QuizActivity_Click2;
+            FindViewById<ImageButton>(Resource.Id.refreshListBdState).Click += Return_Click;
+            FindViewById<ImageButton>(Resource.Id.imageButton5).Click += LogOff_Click;
         }
 
-        private void QuizActivity_Click2(object sender, EventArgs e)
+        private void LogOff_Click(object sender, EventArgs e)
         {
             SignInAndLogin.login.FinishAndRemoveTask();
             MainActivity.ctx.FinishAndRemoveTask();
@@ -346,13 +346,13 @@ namespace FCMNotifications
             Finish();
         }
 
-        private void QuizActivity_Click1(object sender, EventArgs e)
+        private void Send_Click(object sender, EventArgs e)
         {
             GetAllCamps();
             POSTAll();
         }
 
-        private void QuizActivity_Click(object sender, EventArgs e)
+        private void Return_Click(object sender, EventArgs e)
         {
             Finish();
         }

@@ -155,21 +155,21 @@ namespace FCMNotifications
                 SetContentView(Resource.Layout.activity_main);
 
                 RelativeLayout nextEvent = FindViewById<RelativeLayout>(Resource.Id.EventoCelularTrigger);
-                nextEvent.Touch += SignInAndLogin_Touch;
+                nextEvent.Touch += Screen_Touch;
 
                 RelativeLayout waitScreen = FindViewById<RelativeLayout>(Resource.Id.relativeLayout3);
-                waitScreen.Touch += SignInAndLogin_Touch1;
+                waitScreen.Touch += IdleScreen_Touch;
                 loadScreenWheel = FindViewById<ProgressBar>(Resource.Id.progressBar1);
                 popUpScreen = FindViewById<LinearLayout>(Resource.Id.dialog_info_messages);  
                 textMessageSystem = FindViewById<TextView>(Resource.Id.textView_info_messages) ;
 
                 Button btnSetting = FindViewById<Button>(Resource.Id.btnSettings);
 
-                ImageButton btnExit = FindViewById<ImageButton>(Resource.Id.exit3);
-                btnExit.Click += MainActivity_Click;
+                ImageButton btnChangePassword = FindViewById<ImageButton>(Resource.Id.exit3);
+                btnChangePassword.Click += ChangePassword_Click;
 
-                ImageButton btnMap = FindViewById<ImageButton>(Resource.Id.helpOn);
-                btnMap.Click += MainActivity_Click2;
+                ImageButton btnLogOut = FindViewById<ImageButton>(Resource.Id.helpOn);
+                btnLogOut.Click += LogOut_Click;
 
 
                 lastEvent = FindViewById<TextView>(Resource.Id.TextView);
@@ -511,7 +511,7 @@ namespace FCMNotifications
         /// <summary>
         /// Only the Down action dismisses the idle screen, so a single touch does not act twice.
         /// </summary>
-        private void SignInAndLogin_Touch1(object sender, View.TouchEventArgs e)
+        private void IdleScreen_Touch(object sender, View.TouchEventArgs e)
         {
             if (e.Event.Action == Android.Views.MotionEventActions.Down)
             {
@@ -525,7 +525,7 @@ namespace FCMNotifications
         /// <summary>
         /// Touching the event area only restarts the idle countdown.
         /// </summary>
-        private void SignInAndLogin_Touch(object sender, View.TouchEventArgs e)
+        private void Screen_Touch(object sender, View.TouchEventArgs e)
         {
             waitTimeCount = 0;
         }
@@ -818,7 +818,7 @@ namespace FCMNotifications
         /// Logs out on the server, then closes this screen and the login screen and starts a fresh
         /// login.
         /// </summary>
-        private void MainActivity_Click2(object sender, EventArgs e)
+        private void LogOut_Click(object sender, EventArgs e)
         {
             SetLoginOut();
           
@@ -959,7 +959,7 @@ namespace FCMNotifications
             }
         }
 
-        void MainActivity_Click(object sender, EventArgs e)
+        void ChangePassword_Click(object sender, EventArgs e)
         {
             Intent i = new Intent(this, typeof(ResetPasswordActivity));
             i.PutExtra("MyData", UsernameAt);

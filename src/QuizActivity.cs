@@ -37,9 +37,9 @@ namespace FCMNotifications
 
         public List<int> positionOption = new List<int>();
 
-        public string event_name;
+        public string eventId;
         string ligationStr = "";
-        string event_ = "";
+        string eventName = "";
 
         public Quiz2List QuizTotal { get; private set; }
         public static string IdQuiz { get; private set; }
@@ -56,9 +56,9 @@ namespace FCMNotifications
         {
             base.OnCreate(savedInstanceState);
 
-            event_name = Intent.GetStringExtra("MyData") ?? "Data not available";
+            eventId = Intent.GetStringExtra("MyData") ?? "Data not available";
             ligationStr = Intent.GetStringExtra("outId") ?? "Data not available";
-            event_ = Intent.GetStringExtra("eventName") ?? "Data not available";
+            eventName = Intent.GetStringExtra("eventName") ?? "Data not available";
 
             Window.SetFlags(Android.Views.WindowManagerFlags.KeepScreenOn,
                     Android.Views.WindowManagerFlags.KeepScreenOn);
@@ -98,10 +98,10 @@ namespace FCMNotifications
             timmingWait.Start();
 
             RelativeLayout activityMainLayout = FindViewById<RelativeLayout>(Resource.Id.SignInRe);
-            activityMainLayout.Touch += SignInAndLogin_Touch;
+            activityMainLayout.Touch += Screen_Touch;
 
             RelativeLayout adRelative = FindViewById<RelativeLayout>(Resource.Id.ADRelative);
-            adRelative.Touch += SignInAndLogin_Touch1;
+            adRelative.Touch += IdleScreen_Touch;
         }
 
         protected override void OnDestroy()
@@ -127,7 +127,7 @@ namespace FCMNotifications
             base.OnWindowFocusChanged(hasFocus);
         }
 
-        private void SignInAndLogin_Touch1(object sender, View.TouchEventArgs e)
+        private void IdleScreen_Touch(object sender, View.TouchEventArgs e)
         {
             if (e.Event.Action == Android.Views.MotionEventActions.Down)
             {
@@ -137,7 +137,7 @@ namespace FCMNotifications
             }
         }
 
-        private void SignInAndLogin_Touch(object sender, View.TouchEventArgs e)
+        private void Screen_Touch(object sender, View.TouchEventArgs e)
         {
             waitTimeCount = 0;
         }
@@ -192,12 +192,12 @@ namespace FCMNotifications
 
         void TableBottomBar()
         {
-            FindViewById<ImageButton>(Resource.Id.menu).Click += QuizActivity_Click;
-            FindViewById<ImageButton>(Resource.Id.refreshEvent).Click += QuizActivity_Click1;
-            FindViewById<ImageButton>(Resource.Id.buttonLogout2).Click += QuizActivity_Click2;
+            FindViewById<ImageButton>(Resource.Id.menu).Click += Menu_Click;
+            FindViewById<ImageButton>(Resource.Id.refreshEvent).Click += RefreshEvent_Click;
+            FindViewById<ImageButton>(Resource.Id.buttonLogout2).Click += LogOff_Click;
         }
 
-        private void QuizActivity_Click2(object sender, EventArgs e)
+        private void LogOff_Click(object sender, EventArgs e)
         {
             MainActivity.ctx.FinishAndRemoveTask();
             SignInAndLogin.login.FinishAndRemoveTask();
@@ -205,14 +205,14 @@ namespace FCMNotifications
             Finish();
         }
 
-        private void QuizActivity_Click1(object sender, EventArgs e)
+        private void RefreshEvent_Click(object sender, EventArgs e)
         {
             SetOptions();
             CanPASS = false;
             UpdateChecks(null);
         }
 
-        private void QuizActivity_Click(object sender, EventArgs e)
+        private void Menu_Click(object sender, EventArgs e)
         {
             Finish();
             MainActivity.ctx.FinishAndRemoveTask();
@@ -367,10 +367,10 @@ namespace FCMNotifications
         {
             MainActivity.setMessagesAtCurrentTime.currentTime = 0;
             NetworkREST NetWork = new NetworkREST();
-            string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + Uri.EscapeDataString(DateTime.Now.ToString()) + "&evento=" + Uri.EscapeDataString(event_name) + "&quiz2_id=";
+            string Url = "insert.asp?pwd=YOUR_API_PASSWORD&iduser=" + MainActivity.userId + "&disp=" + GeneralAppInfo.DeviceId + "&dt=" + Uri.EscapeDataString(DateTime.Now.ToString()) + "&evento=" + Uri.EscapeDataString(eventId) + "&quiz2_id=";
             try
             {
-                MainActivity.lastEvent.Text = event_ + " Feito em: " + DateTime.Now.ToString();
+                MainActivity.lastEvent.Text = eventName + " Feito em: " + DateTime.Now.ToString();
                 string strId = "";
                 string strChc = "";
                 int i = 0;
@@ -389,20 +389,20 @@ namespace FCMNotifications
 
                 Url = Url + strId + "&quiz2_op=" + strChc + choosedOption + "*&lat=" + GeneralAppInfo.lat + "&lon=" + GeneralAppInfo.longt + "&nid=" + Uri.EscapeDataString(ligationStr);
 
-                var LoginUser = await NetWork.GetFromServer("GET", Url, this);
-                if (LoginUser.IsSuccessStatusCode == true)
+                var response = await NetWork.GetFromServer("GET", Url, this);
+                if (response.IsSuccessStatusCode == true)
                 {
                     try
                     {
-                        string returnR = await LoginUser.Content.ReadAsStringAsync();
-                        var ARerr = JsonConvert.DeserializeObject<MessageError>(returnR);
-                        if (ARerr != null)
+                        string returnR = await response.Content.ReadAsStringAsync();
+                        var messageError = JsonConvert.DeserializeObject<MessageError>(returnR);
+                        if (messageError != null)
                         {
-                            if (!string.IsNullOrEmpty(ARerr.error))
+                            if (!string.IsNullOrEmpty(messageError.error))
                             {
-                                if (ARerr.error != "" && ARerr.error != "V")
+                                if (messageError.error != "" && messageError.error != "V")
                                 {
-                                    AlertDialog(ARerr.error);
+                                    AlertDialog(messageError.error);
                                 }
                                 else
                                 {
@@ -428,15 +428,15 @@ namespace FCMNotifications
                 {
                     try
                     {
-                        string returnR = await LoginUser.Content.ReadAsStringAsync();
-                        var ARerr = JsonConvert.DeserializeObject<MessageError>(returnR);
-                        if (ARerr.error != null)
+                        string returnR = await response.Content.ReadAsStringAsync();
+                        var messageError = JsonConvert.DeserializeObject<MessageError>(returnR);
+                        if (messageError.error != null)
                         {
-                            if (!string.IsNullOrEmpty(ARerr.error))
+                            if (!string.IsNullOrEmpty(messageError.error))
                             {
-                                if (ARerr.error != "" && ARerr.error != "V")
+                                if (messageError.error != "" && messageError.error != "V")
                                 {
-                                    AlertDialog(ARerr.error);
+                                    AlertDialog(messageError.error);
                                 }
                                 else
                                 {

@@ -86,10 +86,10 @@ namespace FCMNotifications
 
             this.Window.SetFlags(WindowManagerFlags.KeepScreenOn, WindowManagerFlags.KeepScreenOn);
 
-            int visibilityFlagsF = (int)Window.DecorView.SystemUiVisibility;
-            visibilityFlagsF |= (int)SystemUiFlags.HideNavigation;
-            visibilityFlagsF |= (int)SystemUiFlags.Fullscreen;
-            Window.DecorView.SystemUiVisibility = (StatusBarVisibility)visibilityFlagsF;
+            int uiOptions = (int)Window.DecorView.SystemUiVisibility;
+            uiOptions |= (int)SystemUiFlags.HideNavigation;
+            uiOptions |= (int)SystemUiFlags.Fullscreen;
+            Window.DecorView.SystemUiVisibility = (StatusBarVisibility)uiOptions;
 
 
             // Set our view from the "main" layout resource
@@ -101,7 +101,7 @@ namespace FCMNotifications
 
 
             loadScreenWheel = FindViewById<ProgressBar>(Resource.Id.loadSrc);
-            var newsButton = FindViewById<Button>(Resource.Id.btnLogin);
+            var btnLogin = FindViewById<Button>(Resource.Id.btnLogin);
             textUsername = FindViewById<EditText>(Resource.Id.User);
             textPassword = FindViewById<EditText>(Resource.Id.Passw);
             var btnMore = FindViewById<ImageButton>(Resource.Id.btnMore);
@@ -119,9 +119,9 @@ namespace FCMNotifications
                 androidAllUseClass.showMessagePopUp(this, " AVISO !", "Ops, data e hora automáticas não estão ativas. Ajuste e reinicie o APP.");
                 return;
             }
-            newsButton.Click += BtnLogin_Click;
+            btnLogin.Click += BtnLogin_Click;
 
-            btnMore.Click += Btn_Click;
+            btnMore.Click += BtnMore_Click;
 
             timerReload = new System.Timers.Timer();
             timerReload.Interval = 10000d;
@@ -147,10 +147,10 @@ namespace FCMNotifications
 
             var container = FindViewById<RelativeLayout>(Resource.Id.ImgdispContainer);
 
-            container.Touch += SignInAndLogin_Touch;
+            container.Touch += Screen_Touch;
 
-            var containerInterver = FindViewById<RelativeLayout>(Resource.Id.dialogdimss);
-            containerInterver.Touch += SignInAndLogin_Touch1;
+            var idleScreen = FindViewById<RelativeLayout>(Resource.Id.dialogdimss);
+            idleScreen.Touch += IdleScreen_Touch;
             var clearDeviceId = FindViewById<ImageButton>(Resource.Id.delDevBtn);
             clearDeviceId.Click += clearDeviceIdEvent;
 
@@ -169,7 +169,7 @@ namespace FCMNotifications
                 {
                     var um = FindViewById<Button>(Resource.Id.um);
                     um.Visibility = ViewStates.Visible;
-                    um.Click += Btn_Click1;
+                    um.Click += ServiceButton_Click;
                 }
             }
             catch
@@ -248,7 +248,7 @@ namespace FCMNotifications
             base.OnWindowFocusChanged(hasFocus);
         }
 
-        private void SignInAndLogin_Touch1(object sender, View.TouchEventArgs e)
+        private void IdleScreen_Touch(object sender, View.TouchEventArgs e)
         {
             if (e.Event.Action == MotionEventActions.Down)
             {
@@ -258,7 +258,7 @@ namespace FCMNotifications
             }
         }
 
-        private void SignInAndLogin_Touch(object sender, View.TouchEventArgs e)
+        private void Screen_Touch(object sender, View.TouchEventArgs e)
         {
             waitTimeCount = 0;
 
@@ -907,7 +907,7 @@ namespace FCMNotifications
             }
         }
 
-        private void Btn_Click(object sender, EventArgs e)
+        private void BtnMore_Click(object sender, EventArgs e)
         {
             AlertDialog();
         }
@@ -1652,7 +1652,7 @@ namespace FCMNotifications
             }
         }
 
-        private void Btn_Click1(object sender, EventArgs e)
+        private void ServiceButton_Click(object sender, EventArgs e)
         {
             androidAllUseClass.showMessagePopUp(this, " AVISO !", " INTERVAL: " + timeGps.ToString() + " CONTADOR: " + NetworkREST.numberRequisitions.ToString());
            
