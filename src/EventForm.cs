@@ -66,7 +66,7 @@ namespace FCMNotifications
         string URLImg1;
         string URLImage2;
 
-        string[] strxz = new string[] {
+        string[] defaultOptions = new string[] {
            "Op 1",
            "Op 2 ",
            "Op 3"
@@ -84,9 +84,9 @@ namespace FCMNotifications
             MobileBarcodeScanner.Initialize(Application);
 
             IdForm = Intent.GetStringExtra("EventId") ?? "Data not available";
-            string othereventForm = Intent.GetStringExtra("MyData") ?? "Data not available";
-            othereventForm = othereventForm.Replace("True", "Verdadeiro");
-            othereventForm = othereventForm.Replace("False", "Falso");
+            string eventJson = Intent.GetStringExtra("MyData") ?? "Data not available";
+            eventJson = eventJson.Replace("True", "Verdadeiro");
+            eventJson = eventJson.Replace("False", "Falso");
 
             Window.SetFlags(WindowManagerFlags.KeepScreenOn, WindowManagerFlags.KeepScreenOn);
             int uiOptions = (int)Window.DecorView.SystemUiVisibility;
@@ -135,7 +135,7 @@ namespace FCMNotifications
             {
                 if (txt != null)
                 {
-                    var adapterThings = new ArrayAdapter<string>(this, Resource.Layout.spinner_item, strxz);
+                    var adapterThings = new ArrayAdapter<string>(this, Resource.Layout.spinner_item, defaultOptions);
                     txt.Adapter = adapterThings;
                     txt.ItemSelected += Spi_ItemSelected;
                 }
@@ -156,7 +156,7 @@ namespace FCMNotifications
             btnSend.Click += EventForm_Click;
 
 
-            fullEvent = JsonConvert.DeserializeObject<Evento>(othereventForm);
+            fullEvent = JsonConvert.DeserializeObject<Evento>(eventJson);
             ReturnOn();
             PutSavedForm();
             GetAllCamps();
@@ -848,24 +848,24 @@ namespace FCMNotifications
 
         async void InputSet_LongClick(object sender, View.LongClickEventArgs e)
         {
-            var someTxT = sender as EditText;
-            someTxT.Text = await strOn();
+            var field = sender as EditText;
+            field.Text = await ScanBarcode();
 
-            string number = someTxT.Text.Substring(0, Math.Min(6, someTxT.Text.Length));
+            string number = field.Text.Substring(0, Math.Min(6, field.Text.Length));
 
             var realm = Realm.GetInstance();
             var entry = realm.All<HTMLSaves>();
             if (entry.FirstOrDefault() != null)
             {
-                var getted1 = JsonConvert.DeserializeObject<allManual>(entry.FirstOrDefault().html);
-                Manuai ltz = getted1.manuais.Where(ez => ez.id.ToString() == number).FirstOrDefault();
+                var manuals = JsonConvert.DeserializeObject<allManual>(entry.FirstOrDefault().html);
+                Manuai manual = manuals.manuais.Where(ez => ez.id.ToString() == number).FirstOrDefault();
 
-                if (ltz != null)
+                if (manual != null)
                 {
                     GetAllCamps();
                     POSTAll();
                     var i = new Intent(this, typeof(OpenHTML));
-                    i.PutExtra("html", ltz.text);
+                    i.PutExtra("html", manual.text);
                     this.StartActivity(i);
                 }
             }
@@ -905,27 +905,27 @@ namespace FCMNotifications
             return restu;
         }
 
-        async Task<string> strOn()
+        async Task<string> ScanBarcode()
         {
             scanner = new MobileBarcodeScanner();
 
-            System.Timers.Timer someT = new System.Timers.Timer();
+            System.Timers.Timer scanTimer = new System.Timers.Timer();
             countTimerSCan = 9;
 
-            someT.Interval = 1000;
-            someT.Elapsed += Timming_Elapsed;
-            someT.Start();
+            scanTimer.Interval = 1000;
+            scanTimer.Elapsed += Timming_Elapsed;
+            scanTimer.Start();
 
             scanner.BottomText = "Mire a câmera no código de barras";
             scanner.CancelButtonText = "Cancelar";
 
-            var result1 = await scanner.Scan();
-            someT.Dispose();
+            var result = await scanner.Scan();
+            scanTimer.Dispose();
 
-            if (result1 != null)
+            if (result != null)
             {
                 player.Start();
-                return result1.Text;
+                return result.Text;
             }
             return "";
         }
@@ -1070,17 +1070,17 @@ namespace FCMNotifications
                 URLImage2 = "img2" + imageWithName;
             }
 
-            int smnt = 0;
+            int index = 0;
             foreach (var m in vs)
             {
-                camps[smnt] = "";
+                camps[index] = "";
                 if (m.Visibility == ViewStates.Visible)
                 {
                     try
                     {
                         var edt = m as EditText;
 
-                        camps[smnt] = edt.Text;
+                        camps[index] = edt.Text;
                     }
                     catch
                     {
@@ -1090,20 +1090,20 @@ namespace FCMNotifications
                         {
                             if (spn.TransitionName[0] == 'v')
                             {
-                                camps[smnt] = spn.TransitionName;
+                                camps[index] = spn.TransitionName;
                             }
                             else
                             {
-                                camps[smnt] = spn.GetItemAtPosition(spn.SelectedItemPosition).ToString();
+                                camps[index] = spn.GetItemAtPosition(spn.SelectedItemPosition).ToString();
                             }
                         }
                         else
                         {
-                            camps[smnt] = spn.GetItemAtPosition(spn.SelectedItemPosition).ToString();
+                            camps[index] = spn.GetItemAtPosition(spn.SelectedItemPosition).ToString();
                         }
                     }
                 }
-                smnt = smnt + 1;
+                index = index + 1;
             }
         }
 
@@ -1267,14 +1267,14 @@ namespace FCMNotifications
                             if (splt.Count() > 0)
                             {
                                 bool returned = true;
-                                int smnt = 0;
+                                int index = 0;
                                 foreach (var val in splt)
                                 {
                                     if (val.Count(e => e == '-') > 0)
                                     {
                                         var splt2 = val.Split('-');
 
-                                        if (smnt % 2 == 0)
+                                        if (index % 2 == 0)
                                         {
                                             double val1 = 0;
                                             double val2 = 0;
@@ -1292,7 +1292,7 @@ namespace FCMNotifications
                                             {
                                                 try
                                                 {
-                                                    if (splt[smnt + 1] == "||")
+                                                    if (splt[index + 1] == "||")
                                                     {
                                                         returned = true;
                                                         break;
@@ -1307,7 +1307,7 @@ namespace FCMNotifications
                                             {
                                                 try
                                                 {
-                                                    if (splt[smnt + 1] == "&&")
+                                                    if (splt[index + 1] == "&&")
                                                     {
                                                         androidAllUseClass.showMessagePopUp(this, "AVISO 1!", msgerr + "   " + val1 + "  " + val2);
                                                         returned = false;
@@ -1322,7 +1322,7 @@ namespace FCMNotifications
                                             }
                                         }
                                     }
-                                    else if (smnt % 2 == 0)
+                                    else if (index % 2 == 0)
                                     {
 
                                         int charsec = val.Count();
@@ -1407,7 +1407,7 @@ namespace FCMNotifications
 
                                         return false;
                                     }
-                                    smnt++;
+                                    index++;
 
                                 }
                                 return returned;
@@ -1486,12 +1486,12 @@ namespace FCMNotifications
                             if (splt.Count() > 0)
                             {
                                 bool returned = true;
-                                int smnt = 0;
+                                int index = 0;
                                 foreach (var val in splt)
                                 {
                                     var splt2 = val.Split('-');
 
-                                    if (smnt % 2 == 0)
+                                    if (index % 2 == 0)
                                     {
                                         double val1 = 0;
                                         double val2 = 0;
@@ -1509,7 +1509,7 @@ namespace FCMNotifications
                                         {
                                             try
                                             {
-                                                if (splt[smnt + 1] == "||")
+                                                if (splt[index + 1] == "||")
                                                 {
                                                     return true;
                                                 }
@@ -1525,7 +1525,7 @@ namespace FCMNotifications
                                             return false;
                                         }
                                     }
-                                    smnt = smnt + 1;
+                                    index = index + 1;
 
                                 }
                                 return returned;
@@ -1667,26 +1667,26 @@ namespace FCMNotifications
                 {
                     if (!string.IsNullOrEmpty(Base64imageOne))
                     {
-                        var gi = await rest.UploadUserPictureApiCommand(Base64imageOne, imageWithName, this);
+                        var uploadOne = await rest.UploadUserPictureApiCommand(Base64imageOne, imageWithName, this);
 
-                        if (gi.IsSuccessStatusCode)
+                        if (uploadOne.IsSuccessStatusCode)
                         {
-                            var sik = await gi.Content.ReadAsStringAsync();
+                            await uploadOne.Content.ReadAsStringAsync();
                         }
                         else
                         {
-                            var pk = await gi.Content.ReadAsStringAsync();
-                            androidAllUseClass.showMessagePopUp(this, "Erro !", pk);
+                            var answer = await uploadOne.Content.ReadAsStringAsync();
+                            androidAllUseClass.showMessagePopUp(this, "Erro !", answer);
                         }
                     }
 
                     if (!string.IsNullOrEmpty(Base64ImageTwo))
                     {
-                        var k1 = await rest.UploadUserPictureApiCommand(Base64ImageTwo, URLImage2, this);
+                        var uploadTwo = await rest.UploadUserPictureApiCommand(Base64ImageTwo, URLImage2, this);
 
-                        if (!k1.IsSuccessStatusCode)
+                        if (!uploadTwo.IsSuccessStatusCode)
                         {
-                            var sik = await k1.Content.ReadAsStringAsync();
+                            await uploadTwo.Content.ReadAsStringAsync();
                         }
                     }
                     FindViewById<ImageButton>(Resource.Id.imageView19).Visibility = ViewStates.Gone;
@@ -1704,22 +1704,22 @@ namespace FCMNotifications
                         var realm = Realm.GetInstance();
                         realm.Write(() =>
                         {
-                            DBRequests newPerson = new DBRequests();
-                            newPerson.URLRequest = urlRequest;
+                            DBRequests dbRequest = new DBRequests();
+                            dbRequest.URLRequest = urlRequest;
 
-                            realm.Add(newPerson);
+                            realm.Add(dbRequest);
                         });
 
                         if (!string.IsNullOrEmpty(Base64imageOne))
                         {
                             realm.Write(() =>
                             {
-                                ImageRequests newPerson2 = new ImageRequests();
-                                newPerson2.imageName = imageWithName;
-                                newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64imageOne);
-                                newPerson2.FromCamp = 1;
-                                newPerson2.base64Image = Base64imageOne;
-                                realm.Add(newPerson2);
+                                ImageRequests imageRequest = new ImageRequests();
+                                imageRequest.imageName = imageWithName;
+                                imageRequest.imageArray = ConvertOptions.ConvertToByteArray(Base64imageOne);
+                                imageRequest.FromCamp = 1;
+                                imageRequest.base64Image = Base64imageOne;
+                                realm.Add(imageRequest);
                             });
                         }
 
@@ -1727,12 +1727,12 @@ namespace FCMNotifications
                         {
                             realm.Write(() =>
                             {
-                                ImageRequests newPerson2 = new ImageRequests();
-                                newPerson2.imageName = URLImage2;
-                                newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64ImageTwo);
-                                newPerson2.FromCamp = 2;
-                                newPerson2.base64Image = Base64ImageTwo;
-                                realm.Add(newPerson2);
+                                ImageRequests imageRequest = new ImageRequests();
+                                imageRequest.imageName = URLImage2;
+                                imageRequest.imageArray = ConvertOptions.ConvertToByteArray(Base64ImageTwo);
+                                imageRequest.FromCamp = 2;
+                                imageRequest.base64Image = Base64ImageTwo;
+                                realm.Add(imageRequest);
                             });
                         }
                     }
@@ -1788,9 +1788,9 @@ namespace FCMNotifications
                         allUsers.Users.Add(userLocated);
 
                         realm.RemoveAll<AllUsersSTRING>();
-                        AllUsersSTRING dayTwoAllUsers = new AllUsersSTRING();
-                        dayTwoAllUsers.AllJSON = JsonConvert.SerializeObject(allUsers);
-                        realm.Add(dayTwoAllUsers);
+                        AllUsersSTRING usersSave = new AllUsersSTRING();
+                        usersSave.AllJSON = JsonConvert.SerializeObject(allUsers);
+                        realm.Add(usersSave);
                     });
                 }
             }
@@ -1800,18 +1800,18 @@ namespace FCMNotifications
         {
             try
             {
-                var re2 = await rest.GetFromServer("GET", urlRequest, this);
+                var response = await rest.GetFromServer("GET", urlRequest, this);
 
-                if (re2.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
                     try
                     {
-                        var re2str = await re2.Content.ReadAsStringAsync();
-                        var gssp = JsonConvert.DeserializeObject<MessageError>(re2str);
+                        var responseStr = await response.Content.ReadAsStringAsync();
+                        var messageError = JsonConvert.DeserializeObject<MessageError>(responseStr);
 
-                        if (gssp != null && !string.IsNullOrEmpty(gssp.error) && gssp.error != "" && gssp.error != "V")
+                        if (messageError != null && !string.IsNullOrEmpty(messageError.error) && messageError.error != "" && messageError.error != "V")
                         {
-                            AlertDialog(gssp.error);
+                            AlertDialog(messageError.error);
                         }
                         else
                         {
@@ -1827,12 +1827,12 @@ namespace FCMNotifications
                 {
                     try
                     {
-                        var re2str = await re2.Content.ReadAsStringAsync();
-                        var gssp = JsonConvert.DeserializeObject<MessageError>(re2str);
+                        var responseStr = await response.Content.ReadAsStringAsync();
+                        var messageError = JsonConvert.DeserializeObject<MessageError>(responseStr);
 
-                        if (gssp.error != null && !string.IsNullOrEmpty(gssp.error) && gssp.error != "" && gssp.error != "V")
+                        if (messageError.error != null && !string.IsNullOrEmpty(messageError.error) && messageError.error != "" && messageError.error != "V")
                         {
-                            AlertDialog(gssp.error);
+                            AlertDialog(messageError.error);
                         }
                         else
                         {
@@ -1852,22 +1852,22 @@ namespace FCMNotifications
                     var realm = Realm.GetInstance();
                     realm.Write(() =>
                     {
-                        DBRequests newPerson = new DBRequests();
-                        newPerson.URLRequest = urlRequest;
+                        DBRequests dbRequest = new DBRequests();
+                        dbRequest.URLRequest = urlRequest;
 
-                        realm.Add(newPerson);
+                        realm.Add(dbRequest);
                     });
 
                     if (!string.IsNullOrEmpty(Base64imageOne))
                     {
                         realm.Write(() =>
                         {
-                            ImageRequests newPerson2 = new ImageRequests();
-                            newPerson2.imageName = URLImg1;
-                            newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64imageOne);
-                            newPerson2.base64Image = Base64imageOne;
-                            newPerson2.FromCamp = 1;
-                            realm.Add(newPerson2);
+                            ImageRequests imageRequest = new ImageRequests();
+                            imageRequest.imageName = URLImg1;
+                            imageRequest.imageArray = ConvertOptions.ConvertToByteArray(Base64imageOne);
+                            imageRequest.base64Image = Base64imageOne;
+                            imageRequest.FromCamp = 1;
+                            realm.Add(imageRequest);
                         });
                     }
 
@@ -1875,12 +1875,12 @@ namespace FCMNotifications
                     {
                         realm.Write(() =>
                         {
-                            ImageRequests newPerson2 = new ImageRequests();
-                            newPerson2.imageName = URLImage2;
-                            newPerson2.imageArray = ConvertOptions.ConvertToByteArray(Base64ImageTwo);
-                            newPerson2.base64Image = Base64ImageTwo;
-                            newPerson2.FromCamp = 2;
-                            realm.Add(newPerson2);
+                            ImageRequests imageRequest = new ImageRequests();
+                            imageRequest.imageName = URLImage2;
+                            imageRequest.imageArray = ConvertOptions.ConvertToByteArray(Base64ImageTwo);
+                            imageRequest.base64Image = Base64ImageTwo;
+                            imageRequest.FromCamp = 2;
+                            realm.Add(imageRequest);
                         });
                     }
                 }
@@ -1953,13 +1953,13 @@ namespace FCMNotifications
             var realm = Realm.GetInstance();
             realm.Write(() =>
             {
-                FormSave newPerson = new FormSave();
-                newPerson.Id = IdForm;
-                newPerson.ResponsesText = strSaveTexts;
+                FormSave formSave = new FormSave();
+                formSave.Id = IdForm;
+                formSave.ResponsesText = strSaveTexts;
 
-                newPerson.responseID = strSavesIndexs;
+                formSave.responseID = strSavesIndexs;
 
-                realm.Add(newPerson);
+                realm.Add(formSave);
             });
         }
 
@@ -2076,7 +2076,7 @@ namespace FCMNotifications
 
         void UpdateAllDrops(All_Drops drps)
         {
-            int smnt = 0;
+            int index = 0;
             try
             {
                 foreach (var dr in drps.drops)
@@ -2085,7 +2085,7 @@ namespace FCMNotifications
                     {
                         var thDrps = dr.opt.Split('#');
 
-                        if (smnt == 0)
+                        if (index == 0)
                         {
                             var getWord = "(" + MainActivity.userId + ")";
 
@@ -2111,9 +2111,9 @@ namespace FCMNotifications
                         }
 
                         var someAdapter = new ArrayAdapter<string>(this, Resource.Layout.spinner_item, thDrps);
-                        dropDownMenus[smnt].Adapter = someAdapter;
+                        dropDownMenus[index].Adapter = someAdapter;
 
-                        switch (smnt)
+                        switch (index)
                         {
                             case 0:
                                 FindViewById<TextView>(Resource.Id.txtLab3).Text = thDrps[0];
@@ -2144,7 +2144,7 @@ namespace FCMNotifications
                                 break;
                         }
                     }
-                    smnt++;
+                    index++;
                 }
             }
             catch
