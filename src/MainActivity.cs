@@ -453,9 +453,9 @@ namespace FCMNotifications
                     if(counterSpeed%10 == 0)
                     {
                         var realm = Realms.Realm.GetInstance();
-                       var popRequest = realm.All<DBRequests>();
+                       var requests = realm.All<DBRequests>();
 
-                        FindViewById<TextView>(Resource.Id.saveCountTxt).Text = (popRequest.Count()).ToString();
+                        FindViewById<TextView>(Resource.Id.saveCountTxt).Text = (requests.Count()).ToString();
                     }
                   
 
@@ -745,12 +745,12 @@ namespace FCMNotifications
         /// </summary>
         private string CutWord(int index1, int index2, string toCut)
         {
-            var retrn = "";
+            var result = "";
             for (var v = index1; v <= index2; v++)
             {
-                retrn += toCut[v].ToString();
+                result += toCut[v].ToString();
             }
-            return retrn;
+            return result;
         }
 
         /// <summary>
@@ -791,12 +791,12 @@ namespace FCMNotifications
                     realm.Write(() =>
                     {
 
-                        DBRequests _search = new DBRequests()
+                        DBRequests dbRequest = new DBRequests()
                         {
                             URLRequest = urlThis
                         };
 
-                        realm.Add(_search);
+                        realm.Add(dbRequest);
 
 
                     });
@@ -1016,12 +1016,12 @@ namespace FCMNotifications
             try
             {
                 var realm = Realms.Realm.GetInstance();
-                var getTask = realm.All<DeviceID>();
+                var devices = realm.All<DeviceID>();
                 // This placeholder stays when no DeviceID row exists.
                 DeviceId = "Não encontrado !";
-                if (getTask.FirstOrDefault() != null)
+                if (devices.FirstOrDefault() != null)
                 {
-                    DeviceId = getTask.FirstOrDefault().idDev;
+                    DeviceId = devices.FirstOrDefault().idDev;
                 }
 
                 FindViewById<TextView>(Resource.Id.textViewDeviceID).Text = "ID DISPOSITIVO: " + DeviceId;
@@ -1152,8 +1152,8 @@ namespace FCMNotifications
         bool msgExists(string msgStr)
         {
             var realm = Realms.Realm.GetInstance();
-            var selectTask = realm.All<MsgsDBSaves>().Where(e => e.message == msgStr).FirstOrDefault();
-            if (selectTask == null)
+            var saved = realm.All<MsgsDBSaves>().Where(e => e.message == msgStr).FirstOrDefault();
+            if (saved == null)
             {
                 return false;
             }
@@ -1263,10 +1263,10 @@ namespace FCMNotifications
             var URLSet = GeneralAppInfo.baseNetwork_URL + urlThis;
             try
             {
-                HttpResponseMessage eventsList = await net.GetFromServer("GET", URLSet,this);
-                if (eventsList.IsSuccessStatusCode)
+                HttpResponseMessage response = await net.GetFromServer("GET", URLSet,this);
+                if (response.IsSuccessStatusCode)
                 {
-                    string returnJson = await eventsList.Content.ReadAsStringAsync();
+                    string returnJson = await response.Content.ReadAsStringAsync();
                     loadScreenWheel.Visibility = ViewStates.Gone;
                 }
                 else
@@ -1274,7 +1274,7 @@ namespace FCMNotifications
                     loadScreenWheel.Visibility = ViewStates.Gone;
                     // A failed status is expected to carry a MessageError JSON body. Its error
                     // text is shown in the popup.
-                    MessageError error = JsonConvert.DeserializeObject<MessageError>(await eventsList.Content.ReadAsStringAsync());
+                    MessageError error = JsonConvert.DeserializeObject<MessageError>(await response.Content.ReadAsStringAsync());
                     androidAllUseClass.showMessagePopUp(this, "Erro ", error.error);
                 }
               
@@ -1290,12 +1290,12 @@ namespace FCMNotifications
                     realm.Write(() =>
                     {
 
-                        DBRequests _search = new DBRequests()
+                        DBRequests dbRequest = new DBRequests()
                         {
                             URLRequest = URLSet
                         };
 
-                        realm.Add(_search);
+                        realm.Add(dbRequest);
 
                     });
 
@@ -1321,16 +1321,16 @@ namespace FCMNotifications
             var URLSet = GeneralAppInfo.baseNetwork_URL + urlThis;
             try
             {
-                HttpResponseMessage eventsList = await net.GetFromServer("GET", URLSet,this);
-                if (eventsList.IsSuccessStatusCode)
+                HttpResponseMessage response = await net.GetFromServer("GET", URLSet,this);
+                if (response.IsSuccessStatusCode)
                 {
-                    string returnJson = await eventsList.Content.ReadAsStringAsync();
+                    string returnJson = await response.Content.ReadAsStringAsync();
                     loadScreenWheel.Visibility = ViewStates.Gone;
                 }
                 else
                 {
                     loadScreenWheel.Visibility = ViewStates.Gone;
-                    MessageError error = JsonConvert.DeserializeObject<MessageError>(await eventsList.Content.ReadAsStringAsync());
+                    MessageError error = JsonConvert.DeserializeObject<MessageError>(await response.Content.ReadAsStringAsync());
                     androidAllUseClass.showMessagePopUp(this, "Erro ", error.error);
                 }
                 // currentUser is cleared only when the request completed, whatever the status. A
@@ -1348,12 +1348,12 @@ namespace FCMNotifications
                     realm.Write(() =>
                     {
 
-                        DBRequests _search = new DBRequests()
+                        DBRequests dbRequest = new DBRequests()
                         {
                             URLRequest = URLSet
                         };
 
-                        realm.Add(_search);
+                        realm.Add(dbRequest);
 
                     });
 
@@ -1521,30 +1521,30 @@ namespace FCMNotifications
         bool areLogged()
         {
             var realm = Realms.Realm.GetInstance();
-            var loged = realm.All<UserDB>();
+            var users = realm.All<UserDB>();
 
-            if (loged.FirstOrDefault() == null)
+            if (users.FirstOrDefault() == null)
             {
                 return false;
             }
 
-            userId = loged.FirstOrDefault().idUser;
-            timeMessageLimit = loged.FirstOrDefault().intime;
-            timeLimitURLSaves = loged.FirstOrDefault().urltime;
-            timeToLogoff = loged.FirstOrDefault().logoffTime;
-            timeToPush = loged.FirstOrDefault().notificationTime;
-            useridevento = loged.FirstOrDefault().eventid;
-            passwordAt = loged.FirstOrDefault()._password;
-            UsernameAt = loged.FirstOrDefault()._username;
+            userId = users.FirstOrDefault().idUser;
+            timeMessageLimit = users.FirstOrDefault().intime;
+            timeLimitURLSaves = users.FirstOrDefault().urltime;
+            timeToLogoff = users.FirstOrDefault().logoffTime;
+            timeToPush = users.FirstOrDefault().notificationTime;
+            useridevento = users.FirstOrDefault().eventid;
+            passwordAt = users.FirstOrDefault()._password;
+            UsernameAt = users.FirstOrDefault()._username;
            // Bluetooth
-            if(loged.FirstOrDefault().bt_connecting == "true")
+            if(users.FirstOrDefault().bt_connecting == "true")
             {
-                bluetoothTime = loged.FirstOrDefault().bt_delaying;
-                macAddress = loged.FirstOrDefault().bt_macs;
-                bt_Data = loged.FirstOrDefault().bt_data;
-                bt_Endpacote = loged.FirstOrDefault().bt_endpacote;
-                bt_Len = loged.FirstOrDefault().bt_len;
-                bt_Peso = loged.FirstOrDefault().bt_peso;
+                bluetoothTime = users.FirstOrDefault().bt_delaying;
+                macAddress = users.FirstOrDefault().bt_macs;
+                bt_Data = users.FirstOrDefault().bt_data;
+                bt_Endpacote = users.FirstOrDefault().bt_endpacote;
+                bt_Len = users.FirstOrDefault().bt_len;
+                bt_Peso = users.FirstOrDefault().bt_peso;
 
                 tryBluetooth = true;
             }
@@ -1552,8 +1552,8 @@ namespace FCMNotifications
             // logLogin carries this user id. SetLoginOut replaces it with 0.
             GeneralAppInfo.logLogin = "&loggeduser=" + userId;
 
-            var name = loged.FirstOrDefault().name;
-            compressNumber = loged.FirstOrDefault().compressNumber;
+            var name = users.FirstOrDefault().name;
+            compressNumber = users.FirstOrDefault().compressNumber;
 
             var shortName = "";
 
@@ -1566,9 +1566,9 @@ namespace FCMNotifications
             }
             nameOfUser = name;
 
-            prj = loged.FirstOrDefault().Project;
-            lbl = loged.FirstOrDefault().lblUser;
-            urlOpen = loged.FirstOrDefault().UserURL;
+            prj = users.FirstOrDefault().Project;
+            lbl = users.FirstOrDefault().lblUser;
+            urlOpen = users.FirstOrDefault().UserURL;
 
             new GeneralAppInfo();
             return true;

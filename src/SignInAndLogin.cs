@@ -167,9 +167,9 @@ namespace FCMNotifications
             {
                 if (SignInAndLogin.DeviceId.Split('&')[0] == "HJhds2031a")
                 {
-                    var um = FindViewById<Button>(Resource.Id.um);
-                    um.Visibility = ViewStates.Visible;
-                    um.Click += ServiceButton_Click;
+                    var serviceButton = FindViewById<Button>(Resource.Id.um);
+                    serviceButton.Visibility = ViewStates.Visible;
+                    serviceButton.Click += ServiceButton_Click;
                 }
             }
             catch
@@ -279,8 +279,8 @@ namespace FCMNotifications
                     if (!areWaiting)
                     {
                         FindViewById<RelativeLayout>(Resource.Id.dialogdimss).Visibility = ViewStates.Visible;
-                        Random clrandom = new Random();
-                        int i = clrandom.Next(1, 6);
+                        Random random = new Random();
+                        int i = random.Next(1, 6);
                         FindViewById<ImageView>(Resource.Id.img1).Visibility = ViewStates.Gone;
                         FindViewById<ImageView>(Resource.Id.img2).Visibility = ViewStates.Gone;
                         FindViewById<ImageView>(Resource.Id.img3).Visibility = ViewStates.Gone;
@@ -445,8 +445,8 @@ namespace FCMNotifications
                         var allUrl = "";
                         foreach (DBRequests item in all)
                         {
-                            var se = listSent.Where(e => e == item.URLRequest);
-                            if (se == null || se.Count() == 0)
+                            var sent = listSent.Where(e => e == item.URLRequest);
+                            if (sent == null || sent.Count() == 0)
                             {
                                 try
                                 {
@@ -640,11 +640,11 @@ namespace FCMNotifications
 
                 _realm.Write(() =>
                 {
-                    var img = new DBRequests()
+                    var dbRequest = new DBRequests()
                     {
                         URLRequest = urlThis
                     };
-                    _realm.Add(img, false);
+                    _realm.Add(dbRequest, false);
                 });
 
 
@@ -706,13 +706,13 @@ namespace FCMNotifications
                         _realm.Write(() =>
                         {
                             _realm.RemoveAll<TimeForGeolocalizationSends>();
-                            var img = new TimeForGeolocalizationSends
+                            var times = new TimeForGeolocalizationSends
                             {
                                 timeDB = time.second,
                                 timeReload = time.timeReaload * 1000,
                                 timeZone = time.timeZone
                             };
-                            _realm.Add(img, false);
+                            _realm.Add(times, false);
                         });
                     }
                     catch
@@ -1287,7 +1287,7 @@ namespace FCMNotifications
                     string responseStr = await response.Content.ReadAsStringAsync();
                     try
                     {
-                        var msgEr = JsonConvert.DeserializeObject<AllMsgs>(responseStr);
+                        JsonConvert.DeserializeObject<AllMsgs>(responseStr);
                     } catch
                     { }
                     loadScreenWheel.Visibility = ViewStates.Gone;
@@ -1342,7 +1342,7 @@ namespace FCMNotifications
 
                     string responseStr = await response.Content.ReadAsStringAsync();
 
-                    AllUsersGet msgError = JsonConvert.DeserializeObject<AllUsersGet>(responseStr);
+                    AllUsersGet allUsers = JsonConvert.DeserializeObject<AllUsersGet>(responseStr);
                     loadScreenWheel.Visibility = ViewStates.Gone;
                     GetMessage();
 
@@ -1397,8 +1397,8 @@ namespace FCMNotifications
                     string token = tokens.FirstOrDefault().TokenFirebases;
                     NetworkREST rest = new NetworkREST();
 
-                    var reponse = await rest.GetFromServer("GET",GeneralAppInfo.ENDPOINT_SET_TOKEN_ON + token, null);
-                    if (reponse.IsSuccessStatusCode)
+                    var response = await rest.GetFromServer("GET",GeneralAppInfo.ENDPOINT_SET_TOKEN_ON + token, null);
+                    if (response.IsSuccessStatusCode)
                     {
                         _realm.Write(() =>
                         {
@@ -1440,8 +1440,8 @@ namespace FCMNotifications
                             myCustomMsg.notify = new List<Notify>();
                             foreach (Notify notfItem in allMsgs.notify)
                             {
-                                var g = allMsg.notify.Where(e => e != null && e.Id == notfItem.Id && !string.IsNullOrWhiteSpace(e.areUsed) && e.areUsed == "t");
-                                if (g == null || g.Count() == 0)
+                                var used = allMsg.notify.Where(e => e != null && e.Id == notfItem.Id && !string.IsNullOrWhiteSpace(e.areUsed) && e.areUsed == "t");
+                                if (used == null || used.Count() == 0)
                                 {
                                     myCustomMsg.notify.Add(notfItem);
                                 }
@@ -1495,7 +1495,7 @@ namespace FCMNotifications
             }
         }
 
-        private void GetUsers(string _usernameless, string passwordless)
+        private void GetUsers(string username, string password)
         {
             loadScreenWheel.Visibility = ViewStates.Visible;
             try
@@ -1505,9 +1505,9 @@ namespace FCMNotifications
                 if (all.FirstOrDefault() != null)
                 {
                     AllUsersGet resultItem = JsonConvert.DeserializeObject<AllUsersGet>(all.FirstOrDefault().AllJSON);
-                    var pass = resultItem.Users.Where(e => e.pass == passwordless && e.chave == _usernameless).FirstOrDefault();
+                    var user = resultItem.Users.Where(e => e.pass == password && e.chave == username).FirstOrDefault();
                     loadScreenWheel.Visibility = ViewStates.Gone;
-                    if (pass != null)
+                    if (user != null)
                     {
                         try
                         {
@@ -1516,41 +1516,41 @@ namespace FCMNotifications
                                 _realm.RemoveAll<UserDB>();
                                 var eventSave = new UserDB
                                 {
-                                    idUser = pass.id.ToString(),
-                                    _username = _usernameless,
-                                    _password = passwordless,
-                                    UserURL = pass.url,
-                                    Project = pass.prj,
-                                    name = pass.nome,
-                                    lblUser = pass.label,
-                                    intime = pass.intime,
-                                    urltime = pass.urltime,
-                                    logoffTime = pass.logoffTime,
-                                    notificationTime = pass.notificationTime,
-                                    eventid = pass.idevento,
-                                    compressNumber = pass.compressNumber,
-                                    bt_connecting = pass.bt_connection,
-                                    bt_delaying = pass.bt_delay,
-                                    bt_macs = pass.bt_mac,
-                                    bt_data = pass.bt_data,
-                                    bt_peso = pass.bt_peso,
-                                    bt_len = pass.bt_len,
-                                    bt_endpacote = pass.bt_endpacote,
-                                    timeZone = pass.timeZone
+                                    idUser = user.id.ToString(),
+                                    _username = username,
+                                    _password = password,
+                                    UserURL = user.url,
+                                    Project = user.prj,
+                                    name = user.nome,
+                                    lblUser = user.label,
+                                    intime = user.intime,
+                                    urltime = user.urltime,
+                                    logoffTime = user.logoffTime,
+                                    notificationTime = user.notificationTime,
+                                    eventid = user.idevento,
+                                    compressNumber = user.compressNumber,
+                                    bt_connecting = user.bt_connection,
+                                    bt_delaying = user.bt_delay,
+                                    bt_macs = user.bt_mac,
+                                    bt_data = user.bt_data,
+                                    bt_peso = user.bt_peso,
+                                    bt_len = user.bt_len,
+                                    bt_endpacote = user.bt_endpacote,
+                                    timeZone = user.timeZone
 
                                 };
                                 _realm.Add(eventSave, false);
                             });
-                            GeneralAppInfo.currentUser = pass;
+                            GeneralAppInfo.currentUser = user;
                         }
                         catch
                         {
 
                         }
-                        if (pass.resetpass == "Verdadeiro")
+                        if (user.resetpass == "Verdadeiro")
                         {
 
-                            if (VerifyTime(pass.horario))
+                            if (VerifyTime(user.horario))
                             {
                                 Intent intentThis = new Intent(this, typeof(ResetPasswordActivity));
                                 intentThis.PutExtra("MyData", textUsername.Text);
@@ -1561,10 +1561,10 @@ namespace FCMNotifications
                         }
                         else
                         {
-                            if (VerifyTime(pass.horario))
+                            if (VerifyTime(user.horario))
                             {
                                 Intent intentThis = new Intent(this, typeof(MainActivity));
-                                intentThis.PutExtra("MyData", pass.exibebtn);
+                                intentThis.PutExtra("MyData", user.exibebtn);
                                 StartActivity(intentThis);
                                 activateIs = false;
                              }
@@ -1659,7 +1659,7 @@ namespace FCMNotifications
             this.StartActivity(typeof(ActivityURLView));
         }
 
-        private async void ResetPassword(string _usernameless)
+        private async void ResetPassword(string username)
         {
 
             DevicingIdSet();
@@ -1675,9 +1675,9 @@ namespace FCMNotifications
 
                     string responseStr = await response.Content.ReadAsStringAsync();
 
-                    FCMNotifications.Controllers.ResetPassword msgError = JsonConvert.DeserializeObject<FCMNotifications.Controllers.ResetPassword>(responseStr);
+                    FCMNotifications.Controllers.ResetPassword resetAnswer = JsonConvert.DeserializeObject<FCMNotifications.Controllers.ResetPassword>(responseStr);
                     GetallUsers();
-                    androidAllUseClass.showMessagePopUp(this, "Sucesso !", msgError.msg);
+                    androidAllUseClass.showMessagePopUp(this, "Sucesso !", resetAnswer.msg);
 
 
                 }
