@@ -23,7 +23,7 @@ namespace FCMNotifications
 
         public const int SERVICE_RUNNING_NOTIFICATION_ID = 10000;
         int showManyTimes;
-        Timer timer1;
+        Timer timer;
 
         public void Start() {
             intent = new Intent(Android.App.Application.Context, typeof(DependentService));
@@ -62,10 +62,10 @@ namespace FCMNotifications
             TimeSpan timeSpanRepeat = TimeSpan.FromSeconds(10);
             // The timer is held in a field, so it is not collected while the service runs. A
             // repeated start command replaces it, and OnDestroy stops it.
-            timer1?.Dispose();
-            timer1 = new Timer(obj => {
+            timer?.Dispose();
+            timer = new Timer(obj => {
                 // This task will now run every 10 seconds.
-                MyFunction();
+                BringCompanionToFront();
             }, null, timeSpanInterval, timeSpanRepeat);
             // Sticky lets the system recreate the service after killing it.
             return StartCommandResult.Sticky;
@@ -73,7 +73,7 @@ namespace FCMNotifications
 
         public override void OnDestroy()
         {
-            timer1?.Dispose();
+            timer?.Dispose();
             base.OnDestroy();
         }
 
@@ -90,7 +90,7 @@ namespace FCMNotifications
             return false;
         }
 
-        private void MyFunction() {
+        private void BringCompanionToFront() {
             if (isApplicationInTheBackground())
             {
                 LaunchApp("com.wellelin.appsystems");
@@ -180,10 +180,10 @@ namespace FCMNotifications
         private void CreateNotificationChannel() {
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
-                string CHANNEL_ID = "gamedivisionFailed";
+                string channelName = "gamedivisionFailed";
                 String description = "trycontent it";
                 NotificationChannel serviceChannel = new NotificationChannel("10111",
-                        CHANNEL_ID,
+                        channelName,
                         NotificationImportance.Default
                 );
 

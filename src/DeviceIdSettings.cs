@@ -22,7 +22,7 @@ namespace FCMNotifications
     public class DeviceIdSettings : Activity
     {
         EditText deviceIdText;
-        string[] someList;
+        string[] deviceIds;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -43,12 +43,12 @@ namespace FCMNotifications
         {
             NetworkREST networkREST = new NetworkREST();
             Realm _realm = Realm.GetInstance();
-            var tokenValue = _realm.All<DeviceID>();
-            if (tokenValue.FirstOrDefault() != null)
+            var storedIds = _realm.All<DeviceID>();
+            if (storedIds.FirstOrDefault() != null)
             {
                 FindViewById<EditText>(Resource.Id.deviceIdChangeably).Visibility = ViewStates.Invisible;
                 FindViewById<Button>(Resource.Id.ayButton).Visibility = ViewStates.Invisible;
-                string Url =  GeneralAppInfo.ENDPOINT_GET_DISPS + "&disp=" + tokenValue.FirstOrDefault().idDev;
+                string Url =  GeneralAppInfo.ENDPOINT_GET_DISPS + "&disp=" + storedIds.FirstOrDefault().idDev;
                 try
                 {
                     HttpResponseMessage responseFromAPI = await networkREST.GetFromServer("GET", Url, this);
@@ -57,15 +57,15 @@ namespace FCMNotifications
                         if (responseFromAPI.IsSuccessStatusCode)
                         {
                             // The server returns the IDs as one '*'-separated string.
-                            someList = JsonConvert.DeserializeObject<idDevs>(await responseFromAPI.Content.ReadAsStringAsync()).lista.Split('*', StringSplitOptions.RemoveEmptyEntries);
-                            if (someList != null && someList.Length > 0)
+                            deviceIds = JsonConvert.DeserializeObject<idDevs>(await responseFromAPI.Content.ReadAsStringAsync()).lista.Split('*', StringSplitOptions.RemoveEmptyEntries);
+                            if (deviceIds != null && deviceIds.Length > 0)
                             {
-                                ArrayAdapter<String> fileList = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleListItem1, someList);
+                                ArrayAdapter<String> fileList = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleListItem1, deviceIds);
                                 list.Adapter = fileList;
                                 list.ItemClick += List_ItemClick;
                             }
 
-                            if (someList == null || someList.Length == 0)
+                            if (deviceIds == null || deviceIds.Length == 0)
                             {
                                 StartActivity(typeof(SignInAndLogin));
                                 Finish();
@@ -88,7 +88,7 @@ namespace FCMNotifications
         private void List_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             EditText ed = FindViewById<EditText>(Resource.Id.deviceIdChangeably);
-            ed.Text = someList[e.Position];
+            ed.Text = deviceIds[e.Position];
             Toast.MakeText(this, ed.Text, ToastLength.Short).Show();
             DeviceIdSettings_Click(sender, e);
         }
@@ -116,8 +116,8 @@ namespace FCMNotifications
             try
             {
                 Realm _realm = Realm.GetInstance();
-                var tokenValue = _realm.All<DeviceID>();
-                if (tokenValue.FirstOrDefault() != null)
+                var storedIds = _realm.All<DeviceID>();
+                if (storedIds.FirstOrDefault() != null)
                 { 
                     MainActivity.ctx.FinishAndRemoveTask();
                     SignInAndLogin.login.FinishAndRemoveTask();
@@ -132,8 +132,8 @@ namespace FCMNotifications
                     _realm.Write(() =>
                     {
                         _realm.RemoveAll<DeviceID>();
-                        var someObj = new DeviceID { idDev = FindViewById<TextView>(Resource.Id.deviceIdChangeably).Text + valueID};
-                        _realm.Add(someObj, false);
+                        var device = new DeviceID { idDev = FindViewById<TextView>(Resource.Id.deviceIdChangeably).Text + valueID};
+                        _realm.Add(device, false);
                     });
                     GetToken(FindViewById<TextView>(Resource.Id.deviceIdChangeably).Text);
                     SignInAndLogin.login.FinishAndRemoveTask();
@@ -149,7 +149,7 @@ namespace FCMNotifications
         /// Sends the stored Firebase token with the escaped device ID put after "&amp;disp=".
         /// Nothing is sent when no token is stored, and all failures are ignored.
         /// </summary>
-        public async void GetToken(string IdDevicer)
+        public async void GetToken(string deviceId)
         {
             try
             {
@@ -157,10 +157,10 @@ namespace FCMNotifications
                 var tokenValue = _realm.All<TokenFirebase>();
                 if (tokenValue.FirstOrDefault() != null)
                 { 
-                    string Interno = tokenValue.FirstOrDefault().TokenFirebases;
+                    string token = tokenValue.FirstOrDefault().TokenFirebases;
                     NetworkREST networkREST = new NetworkREST();
 
-                    HttpResponseMessage responseFromAPI = await networkREST.GetFromServer("GET", GeneralAppInfo.ENDPOINT_SET_TOKEN_ON.Replace("&disp=","&disp="+Uri.EscapeDataString(IdDevicer ?? string.Empty)) + Interno , null);
+                    HttpResponseMessage responseFromAPI = await networkREST.GetFromServer("GET", GeneralAppInfo.ENDPOINT_SET_TOKEN_ON.Replace("&disp=","&disp="+Uri.EscapeDataString(deviceId ?? string.Empty)) + token , null);
                 }
             }
             catch { }

@@ -28,7 +28,7 @@ namespace FCMNotifications
         string lat;
         string longt;
         int count;
-        Timer t;
+        Timer timer;
 
         public override IBinder OnBind(Intent intent)
         {
@@ -38,14 +38,14 @@ namespace FCMNotifications
         public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
             timeForEachCall = 5;
-            if (t == null)
+            if (timer == null)
             {
-                t = new Timer();
+                timer = new Timer();
                 //Set the interval of the timer
-                t.Interval = 10000;
-                t.Elapsed += Timer_Elapsed;
+                timer.Interval = 10000;
+                timer.Elapsed += Timer_Elapsed;
                 //Let the timer know that we want to trigger it each time the timer reaches the specifed interval
-                t.Start();
+                timer.Start();
             }
             GetLastLocale();
 
@@ -66,7 +66,7 @@ namespace FCMNotifications
 
         public override void OnDestroy()
         {
-            t?.Dispose();
+            timer?.Dispose();
             base.OnDestroy();
         }
 
@@ -93,11 +93,11 @@ namespace FCMNotifications
             try
             {
                 var realm = Realm.GetInstance();
-                var msgsss = realm.All<NotifyDB>();
-                var aa = msgsss.FirstOrDefault();
-                if (aa != null)
+                var savedNotifications = realm.All<NotifyDB>();
+                var saved = savedNotifications.FirstOrDefault();
+                if (saved != null)
                 {
-                    AllNotifications rootObject = JsonConvert.DeserializeObject<AllNotifications>(msgsss.FirstOrDefault().allMsg);
+                    AllNotifications rootObject = JsonConvert.DeserializeObject<AllNotifications>(savedNotifications.FirstOrDefault().allMsg);
                     AllNotifications rootSaveObject = new AllNotifications();
                     rootSaveObject.notify = new List<Notify>();
                     if (rootObject != null && rootObject.notify != null)

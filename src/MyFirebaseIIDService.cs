@@ -24,7 +24,7 @@ namespace FCMNotifications
         {
             SendToken(token);
         }
-        private void SendToken(string tokeness)
+        private void SendToken(string token)
         {
             try
             {
@@ -32,7 +32,7 @@ namespace FCMNotifications
                 realm.Write(() =>
                 {
                     realm.RemoveAll<TokenFirebase>();
-                    TokenFirebase local = new TokenFirebase{ TokenFirebases = tokeness };
+                    TokenFirebase local = new TokenFirebase{ TokenFirebases = token };
                     realm.Add(local);
                 });
             }

@@ -41,11 +41,11 @@ namespace FCMNotifications
             try
             {
                 var realm = Realm.GetInstance();
-                var allLocales = realm.All<DeviceID>();
+                var devices = realm.All<DeviceID>();
                 DeviceId = "Não encontrado !";
-                if (allLocales.FirstOrDefault() != null)
+                if (devices.FirstOrDefault() != null)
                 {
-                    DeviceId = allLocales.FirstOrDefault().idDev;
+                    DeviceId = devices.FirstOrDefault().idDev;
                     GeneralAppInfo.DeviceId = DeviceId;
                     new GeneralAppInfo();
                 }
@@ -91,10 +91,10 @@ namespace FCMNotifications
                 {
                     DevicingIdSet();
 
-                    var msgImage = message.GetNotification().Body;
+                    var msgBody = message.GetNotification().Body;
                     var msgTitle = message.GetNotification().Title;
-                    Android.Util.Log.Debug(TAG, "Notification Message Body: " + msgImage);
-                    SendNotification(msgImage, message.Data, msgTitle, null);
+                    Android.Util.Log.Debug(TAG, "Notification Message Body: " + msgBody);
+                    SendNotification(msgBody, message.Data, msgTitle, null);
                 }
                 catch { }
             }

@@ -63,18 +63,18 @@ namespace FCMNotifications
 
             try
             {
-                var ResponseLogin = await NetWork.GetFromServer("GET", UrlLogin, this);
+                var response = await NetWork.GetFromServer("GET", UrlLogin, this);
 
 
 
-                if (ResponseLogin.IsSuccessStatusCode == true)
+                if (response.IsSuccessStatusCode == true)
                 {
-                    string returnR = await ResponseLogin.Content.ReadAsStringAsync();
+                    await response.Content.ReadAsStringAsync();
                 }
                 else
                 {
-                    var ARerr = JsonConvert.DeserializeObject<MessageError>(await ResponseLogin.Content.ReadAsStringAsync());
-                    androidAllUseClass.showMessagePopUp(this, "Erro ", ARerr.error);
+                    var messageError = JsonConvert.DeserializeObject<MessageError>(await response.Content.ReadAsStringAsync());
+                    androidAllUseClass.showMessagePopUp(this, "Erro ", messageError.error);
                 }
             }
             catch (Exception)
@@ -129,9 +129,9 @@ namespace FCMNotifications
             {
                 NetworkREST NetWork = new NetworkREST();
 
-                var ConfirmEditPass = await NetWork.GetFromServer("GET", "http://www.bridanex.com.br:80/app/pass.asp?pwd=YOUR_API_PASSWORD&iduser=" + System.Uri.EscapeDataString(userID) + "&ns=" + System.Uri.EscapeDataString(NewPassword.Text ?? "") + "&disp=" + SignInAndLogin.DeviceId, this);
+                var response = await NetWork.GetFromServer("GET", "http://www.bridanex.com.br:80/app/pass.asp?pwd=YOUR_API_PASSWORD&iduser=" + System.Uri.EscapeDataString(userID) + "&ns=" + System.Uri.EscapeDataString(NewPassword.Text ?? "") + "&disp=" + SignInAndLogin.DeviceId, this);
 
-                if (ConfirmEditPass.IsSuccessStatusCode == true)
+                if (response.IsSuccessStatusCode == true)
                 {
                     androidAllUseClass.showMessagePopUp(this, "Sucesso !", "Senha alterada com sucesso !");
                     MainActivity.ctx?.FinishAndRemoveTask();
@@ -141,7 +141,7 @@ namespace FCMNotifications
                 }
                 else
                 {
-                    androidAllUseClass.showMessagePopUp(this, "ERRO ENCONTRADO", await ConfirmEditPass.Content.ReadAsStringAsync());
+                    androidAllUseClass.showMessagePopUp(this, "ERRO ENCONTRADO", await response.Content.ReadAsStringAsync());
                 }
 
 

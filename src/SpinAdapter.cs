@@ -28,18 +28,18 @@ namespace FCMNotifications
         public override View GetDropDownView(int position, View convertView, ViewGroup parent)
         {
             View txtViewOpcao = convertView ?? GetView(position, convertView, parent);
-            TextView tmp = (TextView)txtViewOpcao;
+            TextView textView = (TextView)txtViewOpcao;
             
             // The placeholder row is drawn grey so it looks unselectable, matching IsEnabled; all
             // other rows are reset to black.
             if (position == 0)
             {
-                tmp.SetTextColor(Color.Gray);
+                textView.SetTextColor(Color.Gray);
                 return txtViewOpcao;
             }
             // The row view may be reused from another position, so the colour is set again on
             // every call rather than only for position 0.
-            tmp.SetTextColor(Color.Black);
+            textView.SetTextColor(Color.Black);
             return txtViewOpcao;
         }
 

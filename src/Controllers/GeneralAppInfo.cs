@@ -202,20 +202,20 @@ namespace FCMNotifications.Controllers
             {
                 Realm _realm = Realm.GetInstance();
 
-                var request1 = _realm.All<Models.ImageRequests>();
+                var images = _realm.All<Models.ImageRequests>();
 
-                if (request1.FirstOrDefault() != null)
+                if (images.FirstOrDefault() != null)
                 {
-                    int requestCounts = request1.Count();
-                    foreach (var item1 in request1)
+                    int requestCounts = images.Count();
+                    foreach (var image in images)
                     {
                         if (!breakSequence)
                         {
-                            var jsonUpload = await rest.UploadUserPictureApiCommand(item1.base64Image, item1.imageName, activityIni);
+                            var jsonUpload = await rest.UploadUserPictureApiCommand(image.base64Image, image.imageName, activityIni);
                             if (jsonUpload.IsSuccessStatusCode)
                             {
                                 requestCounts = requestCounts - 1;
-                                _realm.Write(() => _realm.Remove(item1));
+                                _realm.Write(() => _realm.Remove(image));
                             }
                             else
                             {
