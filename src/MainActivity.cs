@@ -1179,8 +1179,7 @@ namespace FCMNotifications
                 if (location != null)
                 {
                     
-                    # nullable enable
-                        try
+                    try
                     {
                         if(location.Speed != null)
                         {
