@@ -97,7 +97,7 @@ namespace FCMNotifications
                 var saved = savedNotifications.FirstOrDefault();
                 if (saved != null)
                 {
-                    AllNotifications rootObject = JsonConvert.DeserializeObject<AllNotifications>(savedNotifications.FirstOrDefault().allMsg);
+                    AllNotifications rootObject = JsonConvert.DeserializeObject<AllNotifications>(saved.allMsg);
                     AllNotifications rootSaveObject = new AllNotifications();
                     rootSaveObject.notify = new List<Notify>();
                     if (rootObject != null && rootObject.notify != null)
